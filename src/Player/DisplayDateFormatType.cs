@@ -1,0 +1,12 @@
+namespace GartaVia.Player
+{
+    public enum DisplayDateFormatType
+    {
+        /// <summary>
+        /// Zero marks an unset format.
+        /// </summary>
+        Unknown = 0,
+        DisplayDateFormatYmd,
+        DisplayDateFormatMdy
+    }
+}
