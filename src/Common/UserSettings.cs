@@ -95,7 +95,7 @@ namespace GartaVia.Common
 
             // An unset format is chosen from the UI culture only once and then saved, so later
             // changes of language do not affect it.
-            if (dateFormat == DisplayDateFormatType.DisplayDateFormatNone)
+            if (dateFormat == DisplayDateFormatType.Unknown)
             {
                 // 初期値(なし)の場合は言語リソースから言語を判定して決定する。(日:年月日)
                 CultureInfo Culture = CultureInfo.CurrentUICulture;
@@ -126,7 +126,7 @@ namespace GartaVia.Common
         public static DisplaySpeedFormatType GetDisplaySpeedFormat()
         {
             DisplaySpeedFormatType displayFormat = (DisplaySpeedFormatType)Settings.Default.DisplaySpeedFormatType;
-            if(displayFormat == DisplaySpeedFormatType.DisplaySpeedFormatNone)
+            if(displayFormat == DisplaySpeedFormatType.Unknown)
             {
                 // 初期値(なし)の場合は言語リソースから言語を判定して決定する。(日:km/h)
                 CultureInfo Culture = CultureInfo.CurrentUICulture;

@@ -62,7 +62,7 @@ namespace GartaVia.Common.Converters
 
             switch(fileTypeId)
             {
-                case FileType.VIDEO:
+                case FileType.MOVIE:
                     // A video whose record type has no icon falls through to null.
                     switch (recTypeId)
                     {

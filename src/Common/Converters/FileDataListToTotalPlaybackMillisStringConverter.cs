@@ -30,7 +30,7 @@ namespace GartaVia.Common.Converters
                 if (o is FileData)
                 {
                     FileData fileData = (FileData)o;
-                    if (fileData.FileType == (int)FileType.VIDEO)
+                    if (fileData.FileType == (int)FileType.MOVIE)
                     {
                         nullResult = false;
                     }

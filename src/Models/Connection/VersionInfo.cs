@@ -1,5 +1,4 @@
 using GartaVia.Common;
-using GartaVia.ViewModels.Windows;
 using System;
 using System.Linq;
 using System.Net.Http;

@@ -5,7 +5,7 @@ using System.Text;
 using System.IO;
 using System.Threading;
 using MpegSpherical;
-using MpegSpherical.MpegUtils;
+using static MpegSpherical.MpegUtils;
 
 namespace GartaVia.Models.MediaInfo
 {

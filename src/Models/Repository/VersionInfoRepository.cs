@@ -1,7 +1,5 @@
-using GartaVia.App;
 using GartaVia.Common;
 using GartaVia.Models.Connection;
-using GartaVia.ViewModels.Windows;
 using System;
 using System.Threading;
 using System.Threading.Tasks;
