@@ -228,6 +228,12 @@ namespace GartaVia.Properties {
             }
         }
         
+        public static string ErrorMessageFacebookOAuthFailed {
+            get {
+                return ResourceManager.GetString("ErrorMessageFacebookOAuthFailed", resourceCulture);
+            }
+        }
+        
         public static string ErrorMessageFailedScreenshot {
             get {
                 return ResourceManager.GetString("ErrorMessageFailedScreenshot", resourceCulture);

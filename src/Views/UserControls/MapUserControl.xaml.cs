@@ -412,7 +412,7 @@ namespace GartaVia.Views.UserControls
                     tempLocations.AddRange(fileData.Locations);
                 }
 
-                if (fileData.FileType == CommonDefine.kFILE_TYPE_MOVIE)
+                if (fileData.FileType == (int)FileType.MOVIE)
                 {
                     movieCount++;
                 }
