@@ -928,11 +928,11 @@ namespace GartaVia.Player
                 return;
 
             // The type is derived only when the path changes: a .mov extension, in any case, means
-            // G360, any other extension means G360x2.
+            // Movie, any other extension means Photo.
             if (_currentFilePath == null || _currentFilePath.CompareTo(filePath) != 0)
             {
                 string fileExtension = System.IO.Path.GetExtension(filePath);
-                FileType newType = (FileType)((fileExtension.ToLower().CompareTo(".mov") == 0) ? FileType.G360 : FileType.G360x2);
+                FileType newType = (FileType)((fileExtension.ToLower().CompareTo(".mov") == 0) ? FileType.Movie : FileType.Photo);
 
                 _currentFilePath = filePath;
                 _currentFileType = newType;

@@ -1,10 +1,8 @@
 using GartaVia.Common;
 using GartaVia.Common.Commands;
-using GartaVia.Common.Logging;
 using GartaVia.Common.Messengers;
 using GartaVia.Models.DataBase;
 using GartaVia.Player;
-using GartaVia.Player.ViewModels;
 using GartaVia.Properties;
 using System;
 using System.Collections.Generic;
@@ -13,6 +11,7 @@ using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
+using FileType = GartaVia.Common.FileType;
 
 namespace GartaVia.ViewModels.UserControls
 {

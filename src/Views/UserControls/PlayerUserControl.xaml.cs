@@ -11,6 +11,7 @@ using QuickConverter;
 using GartaVia.Common;
 using GartaVia.ViewModels.UserControls;
 using System.Configuration;
+using FileType = GartaVia.Player.FileType;
 
 namespace GartaVia.Views.UserControls
 {
@@ -156,11 +157,11 @@ namespace GartaVia.Views.UserControls
             // seek-bar handlers rely on vm.Player being set.
             vm.Player = this.Player;
             var fileType = FileType.Unknown;
-            if (fileData.FileType == CommonDefine.kFILE_TYPE_MOVIE)
+            if (fileData.FileType == (int)Common.FileType.MOVIE)
             {
                 fileType = FileType.Movie;
             }
-            else if (fileData.FileType == CommonDefine.kFILE_TYPE_PHOTO)
+            else if (fileData.FileType == (int)Common.FileType.PICTURE)
             {
                 fileType = FileType.Photo;
             }
@@ -170,7 +171,7 @@ namespace GartaVia.Views.UserControls
             {
                 this.ShowErrorMessage("録画中のため処理できません。");
             }
-            else if (result != DActionPlayer.OpenResultCode.Success)
+            else if (result != DActionPlayer.OpenResultCode.NoError)
             {
                 this.ShowErrorMessage(Languages.ErrorUnexpectedMessage);
             }
