@@ -22,7 +22,7 @@ using GartaVia.Properties;
 using GartaVia.Player;
 using Microsoft.Win32;
 using System.Windows.Controls;
-using GartaVia.OAuth;
+using FileType = GartaVia.Common.FileType;
 
 namespace GartaVia.ViewModels
 {
@@ -1162,7 +1162,7 @@ namespace GartaVia.ViewModels
                     _OnSettingMenuMouseEntered = new DelegateCommand(
                         () =>
                         {
-                            YoutubeOAuthState = OAuth.YoutubeOAuth.checkYoutubeOAuthState();
+                            YoutubeOAuthState = SNSUpLoader.checkYoutubeOAuthState();
                             // The enabled state is read once on mouse entry and is not updated
                             // while the menu stays open during playback.
                             IsEnableChangeDecoderSetting = !(PlayerViewModel?.Player?.isPlaying) ?? false;

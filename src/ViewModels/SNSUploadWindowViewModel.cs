@@ -60,9 +60,7 @@ namespace GartaVia.ViewModels
         public string Title
         {
             get { return _Title; }
-            // Title and description have private setters, so only this class can change them and
-            // the dialog can only read them.
-            private set
+            set
             {
                 if (_Title != value)
                 {
@@ -78,7 +76,7 @@ namespace GartaVia.ViewModels
         public string Description
         {
             get { return _Description; }
-            private set
+            set
             {
                 if (_Description != value)
                 {
