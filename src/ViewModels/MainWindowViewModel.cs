@@ -1781,11 +1781,11 @@ namespace GartaVia.ViewModels
                         ids.Add(file.Id);
 
                         // After a deleted movie, its companion log file is removed when it exists.
-                        // The path is formed by replacing every "MOV" in it with "LOG", and a
-                        // failure here is neither reported nor counted.
+                        // It is the same path with the .LOG extension, as FileLoader pairs them, and
+                        // a failure here is neither reported nor counted.
                         if (m_path.Contains("MOV"))
                         {
-                            string l_path = m_path.Replace("MOV","LOG");
+                            string l_path = Path.ChangeExtension(m_path, "LOG");
                             if (File.Exists(l_path))
                             {
                                 DeleteFile(l_path);
