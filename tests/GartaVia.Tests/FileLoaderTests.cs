@@ -10,29 +10,6 @@ namespace GartaVia.Tests
 {
     public class FileLoaderTests
     {
-        static readonly DateTime Epoch = new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc);
-
-        static byte[] Movie(byte[] udta)
-            => Box("ftyp", System.Text.Encoding.ASCII.GetBytes("qt  "), new byte[4])
-                .Concat(Box("moov", Mvhd(1000, 61500), Trak("soun"), Trak("vide"), udta))
-                .Concat(Box("mdat", new byte[16])).ToArray();
-
-        static byte[] Panorama(int recType, bool gpsDate)
-        {
-            var gps = new List<Exif>
-            {
-                Exif.Ascii(0x0001, "S"), Exif.Rational(0x0002, 35, 30, 36),
-                Exif.Ascii(0x0003, "W"), Exif.Rational(0x0004, 139, 45, 0),
-                Exif.Rational(0x0007, 12, 34, 56), Exif.Rational(0x000D, 42.5),
-            };
-            if (gpsDate)
-                gps.Add(Exif.Ascii(0x001D, "2020:03:05"));
-            return JpegWithExif(
-                new[] { Exif.Ascii(0x010E, "Sea view"), Exif.Ascii(0x0132, "2019:01:02 03:04:05") },
-                new[] { Exif.Undefined(0x927C, MakerNote(recType)) },
-                gps);
-        }
-
         [Fact]
         public void Load_ReadsMoviesWithLogsAndPanoramas_AndSkipsBrokenFiles()
         {
@@ -57,7 +34,7 @@ namespace GartaVia.Tests
             var movie = files[0];
             Assert.Equal(0, movie.FileType);
             Assert.Equal(2, movie.RecType);
-            Assert.Equal(Epoch.AddSeconds(1583370123), movie.RecDate);
+            Assert.Equal(new DateTime(2020, 3, 5, 10, 2, 3), movie.RecDate);
             Assert.Equal(61500, movie.PlaybackDurationMillis);
             Assert.Equal(2880, movie.Resolution);
             Assert.Equal(12, movie.RNONumber);

@@ -129,6 +129,29 @@ namespace GartaVia.Tests
             return head.Concat(data).ToArray();
         }
 
+        /// <summary>A camera movie: ftyp, moov with mvhd, a sound and a video trak and the given udta, mdat.</summary>
+        public static byte[] Movie(byte[] udta)
+            => Box("ftyp", System.Text.Encoding.ASCII.GetBytes("qt  "), new byte[4])
+                .Concat(Box("moov", Mvhd(1000, 61500), Trak("soun"), Trak("vide"), udta))
+                .Concat(Box("mdat", new byte[16])).ToArray();
+
+        /// <summary>A panorama JPEG with the camera's MakerNote, a title, a date and a GPS IFD.</summary>
+        public static byte[] Panorama(int recType, bool gpsDate)
+        {
+            var gps = new List<Exif>
+            {
+                Exif.Ascii(0x0001, "S"), Exif.Rational(0x0002, 35, 30, 36),
+                Exif.Ascii(0x0003, "W"), Exif.Rational(0x0004, 139, 45, 0),
+                Exif.Rational(0x0007, 12, 34, 56), Exif.Rational(0x000D, 42.5),
+            };
+            if (gpsDate)
+                gps.Add(Exif.Ascii(0x001D, "2020:03:05"));
+            return JpegWithExif(
+                new[] { Exif.Ascii(0x010E, "Sea view"), Exif.Ascii(0x0132, "2019:01:02 03:04:05") },
+                new[] { Exif.Undefined(0x927C, MakerNote(recType)) },
+                gps);
+        }
+
         public static string NewFolder()
         {
             var path = Path.Combine(Path.GetTempPath(), "gartavia-" + Guid.NewGuid().ToString("N"));

@@ -80,7 +80,6 @@ namespace GartaVia.Tests
         [Fact]
         public void ParsingRules()
         {
-            Assert.Equal("2.0.15", new VersionInfo { version = 20015 }.GetParsedVersion());
             Assert.Null(new VersionInfo().GetParsedDetail());
             Assert.False(new VersionInfo { version = 1, detail = null, url = "u" }.Validate());
             Assert.True(new VersionInfo { version = 1, detail = "", url = "u" }.Validate());

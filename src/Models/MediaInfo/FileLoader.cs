@@ -143,10 +143,9 @@ namespace GartaVia.Models.MediaInfo
                     // startTime is taken as seconds since the Unix epoch; for example,
                     // 1,500,000,000 becomes 1,500,000,000,000 ms.
                     long startTime = tagsData.startTime * 1000;
-                    // The result has DateTimeKind.Utc and is not converted to local time, whereas
-                    // the photo and log timestamps are.
+                    // Converted to local time, as the photo and log timestamps are.
                     var recDateTime = unixEpoch + TimeSpan.FromMilliseconds(startTime);
-                    fileResult.RecDate = recDateTime;
+                    fileResult.RecDate = recDateTime.ToLocalTime();
                     fileResult.RecType = (int)tagsData.recKind;
                     // RecType is assigned before this check, but the entry is discarded anyway
                     // because the catch skips the file.
