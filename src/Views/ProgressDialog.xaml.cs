@@ -58,7 +58,8 @@ namespace GartaVia.Views
         public double Value
         {
             get { return Progress.Value; }
-            set { Progress.Value = value; }
+            // The screen recording's progress arrives on the engine's thread.
+            set { Dispatcher.BeginInvoke((Action)(() => Progress.Value = value)); }
         }
 
         /// <summary>
