@@ -1116,14 +1116,10 @@ namespace GartaVia.Player
         {
             if (recordingStatus == 0)
             {
-                // Move file to a different temporary folder (Temp)
+                // Move file to the application's temporary folder, which is created when missing
                 string newFileName = "tmp-" + System.IO.Path.GetFileName(outputFilePath);
                 string newRecordingFilePath = System.IO.Path.Combine(
-                        System.IO.Path.Combine(
-                            System.IO.Path.Combine(
-                            Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData),
-                                "GartaVia"),
-                            "tmp"),
+                        GartaVia.Common.FilePathUtil.GetTmpDirectoryPath(),
                         newFileName);
 
                 // Removes a leftover file of the same name first, because File.Move throws when

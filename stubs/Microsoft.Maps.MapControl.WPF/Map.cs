@@ -1,9 +1,8 @@
 // Plain stand-in for Microsoft.Maps.MapControl.WPF, a map renderer with an online tile service
-// that no package registry serves. It keeps what MapUserControl gives it (children, view, zoom
-// level, positions) and draws nothing of a map.
+// that no package registry serves. It keeps what MapUserControl gives it (children, zoom level,
+// positions); it draws nothing of a map and moves no view.
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
-using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media;
@@ -18,8 +17,8 @@ namespace Microsoft.Maps.MapControl.WPF
             Longitude = longitude;
         }
 
-        public double Latitude { get; set; }
-        public double Longitude { get; set; }
+        public double Latitude { get; }
+        public double Longitude { get; }
     }
 
     public class LocationCollection : ObservableCollection<Location>
@@ -27,34 +26,21 @@ namespace Microsoft.Maps.MapControl.WPF
     }
 
     /// <summary>
-    /// The smallest rectangle that holds the given locations.
+    /// The rectangle that holds the given locations, which the map would show.
     /// </summary>
     public class LocationRect
     {
         public LocationRect(IEnumerable<Location> locations)
         {
-            var list = locations.ToList();
-            North = list.Max(l => l.Latitude);
-            South = list.Min(l => l.Latitude);
-            East = list.Max(l => l.Longitude);
-            West = list.Min(l => l.Longitude);
         }
-
-        public double North { get; }
-        public double South { get; }
-        public double East { get; }
-        public double West { get; }
     }
 
     public class Map : Canvas
     {
         public double ZoomLevel { get; set; } = 1;
 
-        public LocationRect View { get; private set; }
-
         public void SetView(LocationRect rect)
         {
-            View = rect;
         }
     }
 
@@ -78,11 +64,6 @@ namespace Microsoft.Maps.MapControl.WPF
         public static void SetPosition(DependencyObject element, Location position)
         {
             element.SetValue(PositionProperty, position);
-        }
-
-        public static Location GetPosition(DependencyObject element)
-        {
-            return (Location)element.GetValue(PositionProperty);
         }
     }
 }
