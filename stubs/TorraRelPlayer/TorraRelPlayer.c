@@ -234,8 +234,8 @@ EXPORT void __stdcall TorraRelPlayerSetDelegate(Player *player,
 EXPORT int __stdcall TorraRelPlayerAddToPlaylist(Player *player, const wchar_t **fileURLs, int fileURLCount)
 {
     int start = player->playlistCount;
-    wchar_t **list = realloc(player->playlist, sizeof(wchar_t *) * (start + (fileURLCount > 0 ? fileURLCount : 0)));
-    if (fileURLCount <= 0 || list == NULL)
+    wchar_t **list;
+    if (fileURLCount <= 0 || (list = realloc(player->playlist, sizeof(wchar_t *) * (start + fileURLCount))) == NULL)
         return 1;
     player->playlist = list;
     for (int i = 0; i < fileURLCount; i++)
