@@ -7,8 +7,8 @@
  * screenshot, and "encodes" a recording or an export by copying the movie. Export and recording
  * report from a thread of their own, as an engine does.
  *
- * Build (x86-64, as GartaVia.exe is AnyCPU without 32-bit preference):
- *   x86_64-w64-mingw32-gcc -shared -O2 -static-libgcc -o TorraRelPlayer.dll TorraRelPlayer.c -luser32 -lgdi32
+ * Build (32-bit x86, as GartaVia.exe prefers 32-bit; --kill-at keeps the __stdcall names undecorated):
+ *   i686-w64-mingw32-gcc -shared -O2 -static-libgcc -Wl,--kill-at -o TorraRelPlayer.dll TorraRelPlayer.c -luser32 -lgdi32
  */
 #include <windows.h>
 #include <stdlib.h>
