@@ -100,7 +100,7 @@ namespace GartaVia {
             if (e.Cancelled == true)
             {
                 System.Console.WriteLine("キャンセルされました。");
-                this.DownloadCompleted(this, e);
+                this.DownloadFailed(this, e);
             }
             else if (e.Error != null)
             {
@@ -138,6 +138,9 @@ namespace GartaVia {
                     }
                     catch (System.Exception)
                     {
+                        //壊れた出力はDL済みと見なされないよう消す
+                        dstStream.Close();
+                        System.IO.File.Delete(savePath2);
                         return false;
                     }
                 }

@@ -12,7 +12,7 @@ namespace MpegSpherical {
         public string filePath;
 
         private FileStream fileStream;
-        private int fileSize;
+        private long fileSize;
 
         public MpegUtils(string Path) {
             this.filePath = Path;    
@@ -26,21 +26,21 @@ namespace MpegSpherical {
                 return new MpegBox();
             }
 
-            int pos1 = getBoxPosition("moov", 0);
+            long pos1 = getBoxPosition("moov", 0);
             if (pos1 < 0)
             {
                 fileStream.Close();
                 return new MpegBox();
             }
 
-            int pos1a = getBoxPosition("udta", pos1 + 8);
+            long pos1a = getBoxPosition("udta", pos1 + 8);
             if (pos1a < 0)
             {
                 fileStream.Close();
                 return new MpegBox();
             }
 
-            int pos2 = getBoxPosition("TAGS", pos1a + 8);
+            long pos2 = getBoxPosition("TAGS", pos1a + 8);
             if (pos2 < 0)
             {
                 fileStream.Close();
@@ -132,14 +132,14 @@ namespace MpegSpherical {
                 return 0;
             }
 
-            int pos1 = getBoxPosition("moov", 0);
+            long pos1 = getBoxPosition("moov", 0);
             if (pos1 < 0)
             {
                 fileStream.Close();
                 return 0;
             }
 
-            int pos2 = getBoxPosition("mvhd", pos1 + 8);
+            long pos2 = getBoxPosition("mvhd", pos1 + 8);
             if (pos2 < 0)
             {
                 fileStream.Close();
@@ -178,7 +178,7 @@ namespace MpegSpherical {
                 return 0;
             }
 
-            int pos = getBoxPosition("moov", 0);
+            long pos = getBoxPosition("moov", 0);
             if (pos < 0)
             {
                 fileStream.Close();
@@ -190,7 +190,7 @@ namespace MpegSpherical {
                 return 0;
             }
 
-            int videoTrakPos = getMovieTrakPos(pos + 8);
+            long videoTrakPos = getMovieTrakPos(pos + 8);
 
             if (videoTrakPos < 0)
             {
@@ -198,7 +198,7 @@ namespace MpegSpherical {
                 return 0;
             }
 
-            int tkhdPos = getBoxPosition("tkhd", videoTrakPos + 8);
+            long tkhdPos = getBoxPosition("tkhd", videoTrakPos + 8);
             if (tkhdPos < 0)
             {
                 fileStream.Close();
@@ -214,23 +214,23 @@ namespace MpegSpherical {
         }
 
         //映像トラックの位置を取得
-        private int getMovieTrakPos(int origin) {
+        private long getMovieTrakPos(long origin) {
 
             while (origin < fileSize)
             {
-                int trakPos = getBoxPosition("trak", origin);
+                long trakPos = getBoxPosition("trak", origin);
                 if (trakPos < 0)
                 {
                     break;
                 }
 
-                int mdiaPos = getBoxPosition("mdia", trakPos + 8);
+                long mdiaPos = getBoxPosition("mdia", trakPos + 8);
                 if (mdiaPos < 0)
                 {
                     break;
                 }
 
-                int hdlrPos = getBoxPosition("hdlr", mdiaPos + 8);
+                long hdlrPos = getBoxPosition("hdlr", mdiaPos + 8);
                 if (hdlrPos < 0)
                 {
                     break;
@@ -253,7 +253,7 @@ namespace MpegSpherical {
                 origin = trakPos + trakSize;
             }
 
-            return 0;
+            return -1;
         }
 
         private byte[] getBytes(byte[] src, int location, int length)
@@ -270,8 +270,9 @@ namespace MpegSpherical {
                 return null;
             
             using (MemoryStream ms = new MemoryStream(Image_Bytes))
+            using (Bitmap decoded = new Bitmap(ms))
             {
-                Bitmap returnImage = new Bitmap(ms);
+                Bitmap returnImage = new Bitmap(decoded);
                 ms.Close(); 
                 return returnImage;
             }  
@@ -283,7 +284,7 @@ namespace MpegSpherical {
             try {
 
                 this.fileStream = new FileStream(this.filePath, FileMode.Open, FileAccess.Read);
-                fileSize = (int)fileStream.Length;
+                fileSize = fileStream.Length;
 
             } catch {
                 this.fileStream = null;
@@ -292,9 +293,9 @@ namespace MpegSpherical {
             return true;
         }
 
-        private int getBoxPosition(string tag, int origin) {
+        private long getBoxPosition(string tag, long origin) {
 
-            int position = origin;
+            long position = origin;
 
             while (position < fileSize)
             {
@@ -302,10 +303,16 @@ namespace MpegSpherical {
                 byte[] boxHeader = read(position, 4);
                 byte[] boxName = read(position + 4, 4);
 
-                int boxSize = BitConverter.ToInt32(boxHeader.Reverse().ToArray(), 0);
+                long boxSize = BitConverter.ToUInt32(boxHeader.Reverse().ToArray(), 0);
                 
                 if (Encoding.ASCII.GetString(boxName).Equals(tag)) {
                     return position;
+                }
+
+                // A size of 0 means the box runs to the end of the file, so no sibling follows.
+                if (boxSize == 0)
+                {
+                    break;
                 }
 
                 position += boxSize;
@@ -314,7 +321,7 @@ namespace MpegSpherical {
             return -1;
         }
         
-        private MpegBox getBoxData(int position)
+        private MpegBox getBoxData(long position)
         {
             MpegBox mb;
 
@@ -347,7 +354,7 @@ namespace MpegSpherical {
             return returnsBytes;
         }
 
-        private byte[] read(int offset, int length) {
+        private byte[] read(long offset, int length) {
 
             try
             {
@@ -361,6 +368,10 @@ namespace MpegSpherical {
                 while (size > 0)
                 {
                     bytesRead = fileStream.Read(readedBytes, used, Math.Min(1024, size));
+                    if (bytesRead == 0)
+                    {
+                        break;
+                    }
                     used += bytesRead;
                     size -= bytesRead;
                 }

@@ -565,9 +565,9 @@ namespace GartaVia.Player
             }
 
             return PlayerNative.DActionPlayerTakeScreenshot(_playerPtr, hnsSegmentOffset, unFileIndex,
-                _titleLabelEnabled,
-                _timeLabelEnabled,
-                _speedLabelEnabled && currentFileData.FileType == 0,
+                drawTitle,
+                drawTime,
+                drawSpeed && currentFileData.FileType == 0,
                 title, recDate, overlaySpeed);
         }
 

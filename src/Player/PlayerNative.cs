@@ -64,7 +64,7 @@ namespace GartaVia.Player
         [DllImportAttribute("TorraRelPlayer.dll", EntryPoint = "TorraRelPlayerAddToPlaylist", CallingConvention = CallingConvention.StdCall,
             CharSet = CharSet.Unicode)]
             [return: MarshalAs(UnmanagedType.I4)]
-        public static extern int DActionPlayerAddToPlaylist(IntPtr player, [MarshalAs(UnmanagedType.LPArray, ArraySubType = UnmanagedType.LPWStr, SizeParamIndex = 1)] string[] fileURLs, int fileURLCount);
+        public static extern int DActionPlayerAddToPlaylist(IntPtr player, [MarshalAs(UnmanagedType.LPArray, ArraySubType = UnmanagedType.LPWStr, SizeParamIndex = 2)] string[] fileURLs, int fileURLCount);
 
         // Clears the playlist and resets the player back to the beginning of playlist (0)
         [DllImport("TorraRelPlayer.dll", EntryPoint = "TorraRelPlayerClearPlaylist", CallingConvention = CallingConvention.StdCall)]
@@ -318,13 +318,13 @@ namespace GartaVia.Player
         public static extern void DActionPlayerScreenRecordingContinue(IntPtr playerPtr);
 
         /// <summary>
-        /// SizeParamIndex = 1 tells the marshaller that filePathCount holds the array length. Keep
+        /// SizeParamIndex = 2 tells the marshaller that filePathCount holds the array length. Keep
         /// filePathCount equal to filePaths.Length.
         /// </summary>
         [DllImport("TorraRelPlayer.dll", EntryPoint = "TorraRelPlayerStartEquirectangularExport", CharSet = CharSet.Unicode, CallingConvention = CallingConvention.StdCall)]
         public static extern int DActionPlayerStartEquirectangularExport(
             IntPtr playerPtr,
-            [MarshalAs(UnmanagedType.LPArray, ArraySubType = UnmanagedType.LPWStr, SizeParamIndex = 1)] string[] filePaths,
+            [MarshalAs(UnmanagedType.LPArray, ArraySubType = UnmanagedType.LPWStr, SizeParamIndex = 2)] string[] filePaths,
             Int32 filePathCount,
             string outFilePath,
             UInt32 unFrameWidth,

@@ -20,10 +20,10 @@ namespace GartaVia.Utils
         public delegate void F2EMP4CreatorProgressCallback(double progress);
         /// <summary>
         /// Passes the paths as an array of wide-string pointers whose length comes from parameter
-        /// index 1.
+        /// index 2.
         /// </summary>
         [DllImport("Equirectangular.dll", CallingConvention = CallingConvention.StdCall, CharSet = CharSet.Unicode)]
-        public static extern int F2EMP4CreatorProcessFiles(IntPtr f2eMP4CreatorPtr, [MarshalAs(UnmanagedType.LPArray, ArraySubType = UnmanagedType.LPWStr, SizeParamIndex = 1)] string[] srcFilePaths, int srcFilePathCount, string dstFilePath,
+        public static extern int F2EMP4CreatorProcessFiles(IntPtr f2eMP4CreatorPtr, [MarshalAs(UnmanagedType.LPArray, ArraySubType = UnmanagedType.LPWStr, SizeParamIndex = 2)] string[] srcFilePaths, int srcFilePathCount, string dstFilePath,
         int cameraDirection, int outputWidth, int outputHeight,
         F2EMP4CreatorProgressCallback progressCallback);
         [DllImport("Equirectangular.dll", CallingConvention = CallingConvention.StdCall)]
@@ -89,7 +89,7 @@ namespace GartaVia.Utils
 
         public void Cancel()
         {
-            Monitor.TryEnter(_lock);
+            Monitor.Enter(_lock);
             if (_f2eMP4Creator != IntPtr.Zero && _isProcessing == true)
             {
                 F2EMP4CreatorCancel(_f2eMP4Creator);
@@ -103,7 +103,7 @@ namespace GartaVia.Utils
         /// </summary>
         private Task ProcessFilesAsync(string[] srcFilePaths, string outFilePath, int cameraDirection, int outputWidth, int outputHeight)
         {
-            Monitor.TryEnter(_lock);
+            Monitor.Enter(_lock);
             _isProcessing = true;
             _f2eMP4Creator = F2EMP4CreatorCreate();
             Monitor.Exit(_lock);
@@ -112,14 +112,16 @@ namespace GartaVia.Utils
                 int hresult = F2EMP4CreatorProcessFiles(_f2eMP4Creator, srcFilePaths, srcFilePaths.Length, outFilePath,
                     cameraDirection, outputWidth, outputHeight,
                     _creatorProgressCallback);
-                Monitor.TryEnter(_lock);
+                Monitor.Enter(_lock);
                 _isProcessing = false;
                 F2EMP4CreatorDelete(_f2eMP4Creator);
                 _f2eMP4Creator = IntPtr.Zero;
                 Monitor.Exit(_lock);
-                // Runs on a thread-pool thread, not the UI thread.
-                _onComplete(hresult);
+                // Runs on a thread-pool thread, not the UI thread. The field is cleared first, so a
+                // job that onComplete starts keeps its own callback.
+                OnCompleteMethod onComplete = _onComplete;
                 _onComplete = null;
+                onComplete(hresult);
                 return hresult;
             });
         }

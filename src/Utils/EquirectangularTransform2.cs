@@ -81,12 +81,16 @@ namespace GartaVia.Utils
         }
 
         /// <summary>
-        /// The encoder is dropped only after the caller has been told the result.
+        /// The encoder is dropped only after the caller has been told the result, and only if the
+        /// caller has not started another job meanwhile.
         /// </summary>
         public void DActionEncoderCallbackResult(DActionEncoder encoder, bool success)
         {
             _onComplete(success);
-            _eqrectEncoder = null;
+            if (_eqrectEncoder == encoder)
+            {
+                _eqrectEncoder = null;
+            }
         }
     }
 }

@@ -233,6 +233,33 @@ namespace GartaVia.Utils
                     // into that buffer.
                     newSoundStco.CopyTo(soundTrakData2, soundStcoPos - soundTrakPosition);
                 }
+
+                // Any other trak (timecode, metadata, a second sound trak) stays in the base moov
+                // or in the tail after the later trak, and its chunk offsets move as well.
+                for (long trakPos = GetBoxPosition("trak", moovPos + 8); trakPos > 0 && trakPos < moovPos + moovBox.size; trakPos = GetBoxPosition("trak", trakPos + GetBoxData(trakPos).size))
+                {
+                    if (trakPos == movieTrakPosition || trakPos == soundTrakPosition)
+                    {
+                        continue;
+                    }
+                    MpegUtils.MpegBox trak = GetBoxData(trakPos);
+                    long trakStcoPos = GetStcoPos(trakPos);
+                    MpegUtils.MpegBox trakStco = trakStcoPos < 0 ? new MpegUtils.MpegBox() : GetBoxData(trakStcoPos);
+                    byte[] newTrakStco = IsInsideBox(trakPos, trak, trakStcoPos, trakStco) ? UpdateStco(trakStco.data, sphericalTag.Length) : null;
+                    if (newTrakStco == null)
+                    {
+                        fileStream.Close();
+                        return false;
+                    }
+                    if (trakPos < remainingPosition)
+                    {
+                        newTrakStco.CopyTo(moovBox.data, trakStcoPos - moovPos);
+                    }
+                    else
+                    {
+                        newTrakStco.CopyTo(remainingData, trakStcoPos - remainingPosition);
+                    }
+                }
             }
 
 
@@ -267,12 +294,18 @@ namespace GartaVia.Utils
 
             // The output is the source bytes before moov, then the new moov, then everything after
             // the old moov.
-            Copy(filePath, newFilePath, 0, moovPos);                                // ftyp~~mdat
-            Write(newFilePath, moovTag);                                            // moov
-            // The length exceeds what remains. Copy stops at end of file, so this copies through
-            // to the end.
-            Copy(filePath, newFilePath, moovPos + moovBox.size, fileSize + sphericalTag.Length);    // mdat~
-            fileStream.Close();
+            try
+            {
+                Copy(filePath, newFilePath, 0, moovPos);                                // ftyp~~mdat
+                Write(newFilePath, moovTag);                                            // moov
+                // The length exceeds what remains. Copy stops at end of file, so this copies
+                // through to the end.
+                Copy(filePath, newFilePath, moovPos + moovBox.size, fileSize + sphericalTag.Length);    // mdat~
+            }
+            finally
+            {
+                fileStream.Close();
+            }
 
             return true;
         }
@@ -659,9 +692,11 @@ namespace GartaVia.Utils
         /// </summary>
         private void Write(string destPath, byte[] data)
         {
-            FileStream destStream = new FileStream(destPath, FileMode.Append, FileAccess.Write);
-            destStream.Write(data, 0, data.Length);
-            destStream.Close();
+            using (FileStream destStream = new FileStream(destPath, FileMode.Append, FileAccess.Write))
+            {
+                destStream.Write(data, 0, data.Length);
+                destStream.Close();
+            }
         }
     }
 }

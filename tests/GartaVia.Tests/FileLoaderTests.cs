@@ -2,6 +2,8 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Text;
+using System.Threading.Tasks;
 using GartaVia.Models.MediaInfo;
 using Xunit;
 using static GartaVia.Tests.TestData;
@@ -109,6 +111,37 @@ namespace GartaVia.Tests
             // a broken log keeps the movie without its GPS data
             Assert.Equal(0, files[1].RNONumber);
             Assert.Null(files[1].Locations);
+        }
+
+        [Fact]
+        public void Load_MoviesOver2GBOpenEndedOrTruncated()
+        {
+            var folder = NewFolder();
+            var movie = Movie(Box("udta", Tags(1583370123, 2, Jpeg(320, 160))));
+            // moov, then an mdat of 3 GB (a sparse file)
+            using (var large = File.Create(Path.Combine(folder, "00000008.MOV")))
+            {
+                large.Write(movie, 0, movie.Length - 24);
+                large.Write(BE32(unchecked((int)(3L << 30))).Concat(Encoding.ASCII.GetBytes("mdat")).ToArray(), 0, 8);
+                large.SetLength(movie.Length - 24 + (3L << 30));
+            }
+            // no TAGS, and an mdat whose size 0 means "to the end of the file"
+            var openEnded = Movie(Box("udta", Box("free", new byte[4])));
+            Array.Clear(openEnded, openEnded.Length - 24, 4);
+            File.WriteAllBytes(Path.Combine(folder, "00000009.MOV"), openEnded);
+            // cut short inside the thumbnail
+            File.WriteAllBytes(Path.Combine(folder, "00000010.MOV"), movie.Take(movie.Length - 100).ToArray());
+
+            List<string> errors = null;
+            var load = Task.Run(() => FileLoader.Load(folder, out errors));
+
+            Assert.True(load.Wait(TimeSpan.FromSeconds(20)), "the box walk did not end");
+            var files = load.Result.OrderBy(f => f.FileName).ToList();
+            Assert.Equal(new[] { "00000008.MOV", "00000010.MOV" }, files.Select(f => f.FileName));
+            Assert.Equal(new[] { 2880, 2880 }, files.Select(f => f.Resolution));
+            Assert.Equal(new[] { 2, 2 }, files.Select(f => f.RecType));
+            Assert.NotNull(files[0].Thumb);
+            Assert.Contains(errors, e => e.Contains("00000009.MOV"));
         }
 
         [Fact]

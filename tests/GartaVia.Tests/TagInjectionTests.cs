@@ -18,7 +18,7 @@ namespace GartaVia.Tests
     {
         static readonly byte[] SphericalId = { 0xFF, 0xCC, 0x82, 0x63, 0xF8, 0x55, 0x4A, 0x93, 0x88, 0x14, 0x58, 0x7A, 0x02, 0x52, 0x1F, 0xDD };
 
-        public enum Layout { MoovFirstSoundFirst, MoovFirstVideoOnly, MdatFirstVideoFirst }
+        public enum Layout { MoovFirstSoundFirst, MoovFirstVideoOnly, MdatFirstVideoFirst, MoovFirstTimecodeLast }
 
         /// <summary>
         /// ftyp, moov (mvhd, traks with stco offsets pointing into mdat, udta) and mdat, in the
@@ -34,7 +34,8 @@ namespace GartaVia.Tests
                 video = Box("trak", video.Skip(8).Concat(extra).ToArray());
                 var sound = Trak("soun", mdatPayload + 16);
                 var traks = layout == Layout.MoovFirstSoundFirst ? new[] { sound, video }
-                    : layout == Layout.MdatFirstVideoFirst ? new[] { video, sound } : new[] { video };
+                    : layout == Layout.MdatFirstVideoFirst ? new[] { video, sound }
+                    : layout == Layout.MoovFirstTimecodeLast ? new[] { video, sound, Trak("tmcd", mdatPayload + 48) } : new[] { video };
                 return Box("moov", new[] { Mvhd(1000, 2000) }.Concat(traks).Concat(new[] { Box("udta", Box("free", new byte[5])) }).ToArray());
             };
             if (layout == Layout.MdatFirstVideoFirst)
@@ -56,6 +57,7 @@ namespace GartaVia.Tests
         [InlineData(Layout.MoovFirstSoundFirst)]
         [InlineData(Layout.MoovFirstVideoOnly)]
         [InlineData(Layout.MdatFirstVideoFirst)]
+        [InlineData(Layout.MoovFirstTimecodeLast)]
         public void Injection_AddsSphericalBoxToVideoTrak(Layout layout)
         {
             var folder = NewFolder();

@@ -247,6 +247,33 @@ namespace GartaVia.Models.MediaInfo
                     byte[] stcoSound = updateStco(stcoDataSound.data, spherical.Length);
                     stcoSound.CopyTo(newTrakSound, posStcoSound - posTrakSound);
                 }
+
+                // Any other trak (timecode, metadata, a second sound trak) stays in the moov copy
+                // or in its tail, and its chunk offsets move as well.
+                for (long posTrakOther = getBoxPosition("trak", posMoov + 8); posTrakOther > 0 && posTrakOther < posMoov + moovBox.size; posTrakOther = getBoxPosition("trak", posTrakOther + getBoxData(posTrakOther).size))
+                {
+                    if (posTrakOther == posTrak || posTrakOther == posTrakSound)
+                    {
+                        continue;
+                    }
+                    MpegBox trakBoxOther = getBoxData(posTrakOther);
+                    long posStcoOther = getStcoPos(posTrakOther);
+                    MpegBox stcoDataOther = getBoxData(posStcoOther);
+                    if (trakBoxOther.data == null || stcoDataOther.data == null || posStcoOther + stcoDataOther.size > posTrakOther + trakBoxOther.size)
+                    {
+                        fileStream.Close();
+                        return false;
+                    }
+                    byte[] stcoOther = updateStco(stcoDataOther.data, spherical.Length);
+                    if (posTrakOther < endPos)
+                    {
+                        stcoOther.CopyTo(moovBox.data, posStcoOther - posMoov);
+                    }
+                    else
+                    {
+                        stcoOther.CopyTo(moovRest, posStcoOther - endPos);
+                    }
+                }
             }
 
             
@@ -275,12 +302,18 @@ namespace GartaVia.Models.MediaInfo
             // Output is built by appending in order: bytes before moov, the rebuilt moov, then
             // everything after the old moov. The target was deleted first so the appends start
             // from an empty file.
-            copy(filePath, newFilePath, 0, posMoov);
-            write(newFilePath, newMoov);
-            // The length passed is longer than the remainder; copy stops at end of source, so the
-            // whole tail is written.
-            copy(filePath, newFilePath, posMoov + moovBox.size, fileSize + spherical.Length);
-            fileStream.Close();
+            try
+            {
+                copy(filePath, newFilePath, 0, posMoov);
+                write(newFilePath, newMoov);
+                // The length passed is longer than the remainder; copy stops at end of source, so
+                // the whole tail is written.
+                copy(filePath, newFilePath, posMoov + moovBox.size, fileSize + spherical.Length);
+            }
+            finally
+            {
+                fileStream.Close();
+            }
 
             
             return true;
@@ -623,9 +656,11 @@ namespace GartaVia.Models.MediaInfo
         // ファイルにデータを追記する
         private void write(string destPath, byte[] data)
         {
-            FileStream dest = new FileStream(destPath, FileMode.Append, FileAccess.Write);
-            dest.Write(data, 0, data.Length);
-            dest.Close();
+            using (FileStream dest = new FileStream(destPath, FileMode.Append, FileAccess.Write))
+            {
+                dest.Write(data, 0, data.Length);
+                dest.Close();
+            }
         }
 
         // *************************************
