@@ -1,9 +1,12 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Globalization;
 using System.Linq;
 using System.Text;
+using System.Threading;
 using System.Threading.Tasks;
+using GartaVia.Models.DataBase;
 using GartaVia.Models.MediaInfo;
 using Xunit;
 using static GartaVia.Tests.TestData;
@@ -29,6 +32,7 @@ namespace GartaVia.Tests
             File.WriteAllBytes(Path.Combine(folder, "00000003.JPG"), Panorama(0, true));
             File.WriteAllBytes(Path.Combine(folder, "00000004.JPG"), Panorama(1, true));
             File.WriteAllText(Path.Combine(folder, "notes.txt"), "not a card file");
+            File.WriteAllText(Path.Combine(folder, "00000011.JPG"), "not a JPEG");
 
             var files = FileLoader.Load(folder, out List<string> errors);
 
@@ -64,9 +68,10 @@ namespace GartaVia.Tests
             Assert.Equal(-139.75, point.Lon.Value, 6);
             Assert.Equal(42.5, point.Speed);
 
-            Assert.Equal(2, errors.Count);
+            Assert.Equal(3, errors.Count);
             Assert.Contains(errors, e => e.Contains("00000002.MOV"));
             Assert.Contains(errors, e => e.Contains("00000004.JPG"));
+            Assert.Contains(errors, e => e.Contains("00000011.JPG"));
         }
 
         [Fact]
@@ -100,7 +105,18 @@ namespace GartaVia.Tests
                 "RNO=x",
             });
 
-            var files = FileLoader.Load(folder, out _).OrderBy(f => f.FileName).ToList();
+            // NMEA numbers are read the same under a comma-decimal culture
+            var culture = Thread.CurrentThread.CurrentCulture;
+            Thread.CurrentThread.CurrentCulture = new CultureInfo("de-DE");
+            List<FileData> files;
+            try
+            {
+                files = FileLoader.Load(folder, out _).OrderBy(f => f.FileName).ToList();
+            }
+            finally
+            {
+                Thread.CurrentThread.CurrentCulture = culture;
+            }
 
             // only 13-field RMC sentences count; S and W give negative degrees
             Assert.Equal(7, files[0].RNONumber);

@@ -120,6 +120,10 @@ namespace GartaVia.Models.Connection
                 result.IsSuccess = false;
                 result.Exception = ex;
             }
+            finally
+            {
+                client.Dispose();
+            }
             return result;
         }
 

@@ -267,13 +267,14 @@ namespace GartaVia.Models.DataBase
         }
         /// <summary>
         /// Fills data.Id from the new row on success. The same command is reused for the whole
-        /// batch, so parameters are added on every call.
+        /// batch, so its parameters are cleared and added again on every call.
         /// </summary>
         static bool InsertFile(SQLiteCommand command, FileData data)
         {
             bool result = false;
 
             command.CommandText = InsertFilesCommand;
+            command.Parameters.Clear();
             command.Parameters.Add(FilesColumnFileType, DbType.Int32);
             command.Parameters.Add(FilesColumnRecType, DbType.Int32);
             command.Parameters.Add(FilesColumnFileName, DbType.String);
@@ -392,6 +393,7 @@ namespace GartaVia.Models.DataBase
             bool result = false;
 
             command.CommandText = InsertLocationsCommand;
+            command.Parameters.Clear();
             command.Parameters.Add(LocationsColumnFileId, DbType.Int32);
             command.Parameters.Add(LocationsColumnLat, DbType.Double);
             command.Parameters.Add(LocationsColumnLon, DbType.Double);

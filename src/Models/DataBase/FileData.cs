@@ -53,8 +53,10 @@ namespace GartaVia.Models.DataBase
 
                 Bitmap bitmap = null;
                 using (MemoryStream ms = new MemoryStream(ThumbBin))
+                using (Bitmap decoded = new Bitmap(ms))
                 {
-                    bitmap = new Bitmap(ms);
+                    // A copy, since a Bitmap needs its source stream for as long as it is used.
+                    bitmap = new Bitmap(decoded);
                 }
                 return bitmap;
             }

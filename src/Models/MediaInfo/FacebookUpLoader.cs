@@ -287,21 +287,22 @@ namespace GartaVia.Models.MediaInfo
                     SignoutResponse signoutResponse = (SignoutResponse)ser.ReadObject(m);
                     Console.WriteLine("     success: {0}", signoutResponse.success);
                     // Success holds only when the response's success field is exactly "true"; a
-                    // missing field throws and falls to the catch, which reports failure.
+                    // missing field throws and falls to the catch, which reports failure. The
+                    // session is cleared before handlers are told.
+                    access_token = null;
+                    user_id = null;
                     SignoutCompleted( signoutResponse.success.Equals("true") );
                 }
                 sr.Close();
                 r.Close();
-                access_token = null;
-                user_id = null;
             }
             catch (Exception)
             {
                 // Local credentials are cleared whether or not the server revoke worked, so the
                 // app always ends up signed out.
-                SignoutCompleted(false);
                 access_token = null;
                 user_id = null;
+                SignoutCompleted(false);
             }
         }
 

@@ -77,9 +77,9 @@ namespace GartaVia.Models.MediaInfo
                // 再帰的に指定したディレクトリを取得する
                 List<string> paths = GetFilesRecursively(path);
                 // 該当するファイルパス抽出
-                List<string> moviePaths = paths.Where(x => Path.GetFileName(x).EndsWith(MovExtention)).ToList();
-                List<string> logPaths = paths.Where(x => Path.GetFileName(x).EndsWith(LogExtention)).ToList();
-                List<string> jpgPaths = paths.Where(x => Path.GetFileName(x).EndsWith(JpgExtention)).ToList();
+                List<string> moviePaths = paths.Where(x => Path.GetFileName(x).EndsWith(MovExtention, StringComparison.OrdinalIgnoreCase)).ToList();
+                List<string> logPaths = paths.Where(x => Path.GetFileName(x).EndsWith(LogExtention, StringComparison.OrdinalIgnoreCase)).ToList();
+                List<string> jpgPaths = paths.Where(x => Path.GetFileName(x).EndsWith(JpgExtention, StringComparison.OrdinalIgnoreCase)).ToList();
 
                 cToken?.ThrowIfCancellationRequested();
 
@@ -231,7 +231,16 @@ namespace GartaVia.Models.MediaInfo
                 FileData fileResult = new FileData();
 
                 // 独自定義EXIF情報取得
-                FileLoader.ExifInfo exifInfo = FileLoader.GetExifFromPath(path);
+                FileLoader.ExifInfo exifInfo;
+                try
+                {
+                    exifInfo = FileLoader.GetExifFromPath(path);
+                }
+                catch (Exception)
+                {
+                    // An unreadable photo or a short tag has no RecType, so it is reported below.
+                    exifInfo = new FileLoader.ExifInfo();
+                }
                 // Only photos whose MakerNote records a RecType of 0 are kept; any other photo is
                 // reported and skipped.
                 if (exifInfo.RecType == null || exifInfo.RecType != 0 )
@@ -259,13 +268,13 @@ namespace GartaVia.Models.MediaInfo
                 // サムネイル作成
                 try
                 {
-                    // This Bitmap is not disposed, so the file may stay locked until the object is
-                    // finalized.
-                    Bitmap bitmap = new Bitmap(path);
-                    fileResult.Thumb = FileLoader.ResizeImageThumbnail(bitmap, Settings.Default.ThumbnailSize);
-                    // Resolution holds the image height in pixels, unlike movies, which use
-                    // GetFrameSize.
-                    fileResult.Resolution = bitmap.Size.Height;
+                    using (Bitmap bitmap = new Bitmap(path))
+                    {
+                        fileResult.Thumb = FileLoader.ResizeImageThumbnail(bitmap, Settings.Default.ThumbnailSize);
+                        // Resolution holds the image height in pixels, unlike movies, which use
+                        // GetFrameSize.
+                        fileResult.Resolution = bitmap.Size.Height;
+                    }
                 }
                 catch (Exception)
                 {
@@ -618,10 +627,10 @@ namespace GartaVia.Models.MediaInfo
                                     ld.Lon = GetLocationDegreeFromRMCFormattedString(lonStr, LocationReversalStringLon.Equals(lonDir));
 
                                     double speed = 0.0;
-                                    // double.TryParse uses the current culture, so a comma-decimal
-                                    // locale misreads "12.5". Speed stays in knots, as the RMC
-                                    // sentence gives it.
-                                    if (double.TryParse(sp[7], out speed))
+                                    // Parsed with the invariant culture, as NMEA writes "12.5" in
+                                    // every locale. Speed stays in knots, as the RMC sentence
+                                    // gives it.
+                                    if (double.TryParse(sp[7], NumberStyles.Float, CultureInfo.InvariantCulture, out speed))
                                     {
                                         ld.Speed = speed;
                                     }
@@ -652,9 +661,9 @@ namespace GartaVia.Models.MediaInfo
         /// </summary>
         private static double? GetLocationDegreeFromRMCFormattedString(string str, bool reversal)
         {
-            // Parsing uses the current culture, the same as the speed field.
+            // Parsing uses the invariant culture, the same as the speed field.
             double data;
-            if (double.TryParse(str, out data))
+            if (double.TryParse(str, NumberStyles.Float, CultureInfo.InvariantCulture, out data))
             {
                 double result = 0.0;
                 // ddmm.mmmm is converted to degrees; for example, 3530.6000 gives 35 + 30.6/60 =
@@ -674,7 +683,7 @@ namespace GartaVia.Models.MediaInfo
         {
             DateTime dateObj;
             double date = 0.0;
-            if (double.TryParse(dateStr, out date))
+            if (double.TryParse(dateStr, NumberStyles.Float, CultureInfo.InvariantCulture, out date))
             {
                 // For example, 150723 gives d=15, m=7 and y=23+2000. An invalid day or month makes
                 // the DateTime constructor throw.
@@ -688,7 +697,7 @@ namespace GartaVia.Models.MediaInfo
                 return null;
             }
             double time = 0.0;
-            if (double.TryParse(timeStr, out time))
+            if (double.TryParse(timeStr, NumberStyles.Float, CultureInfo.InvariantCulture, out time))
             {
                 // For example, 123456.78 gives h=12, i=34 and s=56.78.
                 int h = (int)Math.Floor(time / 10000);

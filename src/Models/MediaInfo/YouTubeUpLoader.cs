@@ -108,6 +108,8 @@ namespace GartaVia.Models.MediaInfo
 
         private async void
         runUploadYouTube(CancellationToken cToken) {
+            // Once the upload runs, its progress events report a failure or a cancel.
+            bool uploadStarted = false;
             try {
                 // token directory
                 string directory = System.Environment.GetFolderPath(System.Environment.SpecialFolder.ApplicationData);
@@ -156,13 +158,14 @@ namespace GartaVia.Models.MediaInfo
                 video.Status.PrivacyStatus = videoPublic;
 
                 // Held in the shared field so OnUploadCompleted and OnUploadFailed can close it.
-                using (fileStream = new FileStream(filePath, FileMode.Open))
+                using (fileStream = new FileStream(filePath, FileMode.Open, FileAccess.Read))
                 {
                     var videosInsertRequest = youtubeService.Videos.Insert(video, "snippet,status", fileStream, "video/*");
 
                     videosInsertRequest.ProgressChanged += videosInsertRequest_ProgressChanged;
                     videosInsertRequest.ResponseReceived += videosInsertRequest_ResponseReceived;
 
+                    uploadStarted = true;
                     await videosInsertRequest.UploadAsync(cToken);
                 } 
             }
@@ -170,6 +173,16 @@ namespace GartaVia.Models.MediaInfo
             {
                 UploadEventArgs eventArgs = new UploadEventArgs();
                 eventArgs.exception = e;
+                if (!uploadStarted)
+                {
+                    OnUploadFailed(eventArgs);
+                }
+            }
+            catch (Exception e)
+            {
+                UploadEventArgs eventArgs = new UploadEventArgs();
+                eventArgs.exception = e;
+                OnUploadFailed(eventArgs);
             }
         }
 
