@@ -98,10 +98,15 @@ namespace GartaVia
                                                 && elem.date == data.RecDateForSort
                                                 select elem;
 
-            // First() throws InvalidOperationException when no cached group has this RNO and
-            // RecDateForSort, for example when the header's Expander was not realized in the
-            // visual tree when the cache was built.
-            foreach (DependencyObject element in ModifyElements.First().uielements)
+            // No cached group may have this RNO and RecDateForSort, for example when the header's
+            // Expander was not realized in the visual tree when the cache was built; then nothing
+            // is highlighted.
+            ElementHolder selected = ModifyElements.FirstOrDefault();
+            if (selected == null)
+            {
+                return;
+            }
+            foreach (DependencyObject element in selected.uielements)
             {
                 if (element is Expander)
                 {

@@ -751,7 +751,7 @@ namespace GartaVia.ViewModels
                 isError = true;
 
                 String title = Languages.ErrorCommonTitle;
-                String message = Languages.ErrorUnexpectedMessage + "\n\n" + exception;
+                String message = Languages.ErrorUnexpectedMessage + "\n\n" + dialog.Exception;
                 ShowInformationDialog(title, message, MessageBoxImage.Error);
             }
             if (isError || (dialog.DialogResult == false) )
@@ -1553,8 +1553,12 @@ namespace GartaVia.ViewModels
             }
 
             // A new collection instance is required because the Files setter reacts only to a
-            // different reference. Raising Files also sends OnListItemChanged.
-            Files = new ObservableCollection<FileData>(_AllFiles);
+            // different reference. Raising Files also sends OnListItemChanged. Before any folder
+            // was fetched there is no list to show again.
+            if (_AllFiles != null)
+            {
+                Files = new ObservableCollection<FileData>(_AllFiles);
+            }
         }
 
         /**<summary>速度フォーマット設定変更通知</summary>*/

@@ -44,10 +44,11 @@ namespace GartaVia.Views
 
             if (Regex.IsMatch(e.Uri.ToString(), "^https://www.facebook.com/connect/login_success.html"))
             {
-                // The token sits in the fragment, not the query. For
-                // "#access_token=abc&expires_in=60" the split yields "abc" and "expires_in=60",
-                // and First takes "abc". An empty fragment leaves no entries, so First throws.
-                string token = e.Uri.Fragment.Split(new[] { "#access_token=", "&" }, StringSplitOptions.RemoveEmptyEntries).First();
+                // The token sits in the fragment, not the query: "#access_token=abc&expires_in=60"
+                // gives "abc". A fragment without a token (a cancelled or declined login) gives
+                // null, which the caller takes as a failed sign-in.
+                Match match = Regex.Match(e.Uri.Fragment, "^#access_token=([^&]+)");
+                string token = match.Success ? match.Groups[1].Value : null;
                 // The token only reaches the view model when the caller has set a DataContext of
                 // this type; otherwise it is dropped.
                 FacebookOAuthWindowViewModel vm = DataContext as FacebookOAuthWindowViewModel;

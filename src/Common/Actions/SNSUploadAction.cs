@@ -519,10 +519,8 @@ namespace GartaVia.Common.Actions
             // closes at once.
             OnEquirectangularTransform2Complete(false);
 
-            if (cTokenSource != null)
-            {
-                cTokenSource.Cancel();
-            }
+            // Read once: the upload's worker thread may clear the field at any moment.
+            cTokenSource?.Cancel();
         }
 
          private void DisplayErrorMessage(string message)

@@ -33,12 +33,12 @@ namespace GartaVia.Common.Messages
         }
 
         /// <summary>
-        /// Freezable requires this override; the message is cloned through it, so subclasses must
-        /// keep a parameterless constructor.
+        /// Freezable requires this override; the message is cloned through it as its own type, so
+        /// subclasses must keep a parameterless constructor.
         /// </summary>
         protected override Freezable CreateInstanceCore()
         {
-            return new CallbackCommandMessage();
+            return (Freezable)System.Activator.CreateInstance(GetType());
         }
     }
 }

@@ -708,7 +708,8 @@ namespace GartaVia.ViewModels.UserControls
         }
         #region DActionPlayer.PlaylistSource
         /// <summary>
-        /// Paths are in list order, so index i here matches index i in GetFileDataAtIndex.
+        /// Paths are in list order, so index i here matches index i in GetFileDataAtIndex; a null
+        /// entry gives a null path.
         /// </summary>
         String[] DActionPlayer.PlaylistSource.GetPlaylistFilepaths(DActionPlayer player)
         {
@@ -716,7 +717,7 @@ namespace GartaVia.ViewModels.UserControls
             var items = new List<String>();
             foreach(var item in _Files)
             {
-                items.Add(item.FilePath);
+                items.Add(item?.FilePath);
             }
             results = items.ToArray();
             return results;

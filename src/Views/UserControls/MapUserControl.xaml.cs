@@ -39,14 +39,19 @@ namespace GartaVia.Views.UserControls
             // The map stays hidden until a polyline, bounding view or marker is actually shown, so
             // a context with no usable locations leaves it blank.
             browser.Visibility = Visibility.Hidden;
+            MapUserControlViewModel oldVm = e.OldValue as MapUserControlViewModel;
+            if (oldVm != null)
+            {
+                oldVm.PropertyChanged -= Vm_PropertyChanged;
+            }
             MapUserControlViewModel vm = this.DataContext as MapUserControlViewModel;
             if (vm == null)
             {
                 return;
             }
 
-            // A handler is added on every DataContext change and never removed here, so a view
-            // model set more than once gets the handler more than once.
+            // The handler is removed from the previous view model above, so each view model holds
+            // it once.
             vm.PropertyChanged += Vm_PropertyChanged;
 
             Models.DataBase.FileData fileData = vm.FileData;
@@ -82,6 +87,10 @@ namespace GartaVia.Views.UserControls
                     if (location.Lat != null && location.Lon != null)
                     {
                         this.SetMarker(new Location((double)location.Lat, (double)location.Lon));
+                    }
+                    else
+                    {
+                        this.SetMarker(null);
                     }
                 }
             }

@@ -22,7 +22,7 @@ namespace GartaVia.Views.UserControls
     {
         /// <summary>
         /// Set from a shared instance on first creation and cleared when the parent window closes;
-        /// handlers below assume it is not null.
+        /// handlers below assume it is not null, except the settings handler.
         /// </summary>
         private DActionPlayer Player;
 
@@ -40,8 +40,8 @@ namespace GartaVia.Views.UserControls
 
             InitializeComponent();
 
-            // Subscribed to a static settings event and never removed, so this control stays
-            // referenced for the life of the settings object.
+            // Subscribed to a static settings event; removed when the parent window closes, so the
+            // settings object does not keep this control alive.
             Settings.Default.SettingChanging += this.PropertySettingChanged;
         }
 
@@ -125,11 +125,18 @@ namespace GartaVia.Views.UserControls
             {
                 this.Player.finalize();
                 this.Player = null;
+                Settings.Default.SettingChanging -= this.PropertySettingChanged;
             }
         }
 
         private void UserControl_DataContextChanged(object sender, DependencyPropertyChangedEventArgs e)
         {
+            var oldVm = e.OldValue as PlayerUserControlViewModel;
+            if (oldVm != null)
+            {
+                oldVm.PropertyChanged -= this.Vm_PropertyChanged;
+            }
+
             if (this.Player == null)
             {
                 return;
@@ -176,8 +183,8 @@ namespace GartaVia.Views.UserControls
                 this.ShowErrorMessage(Languages.ErrorUnexpectedMessage);
             }
 
-            // Gamma is reset for each newly opened file. The handler below is added again on each
-            // change of the same view model.
+            // Gamma is reset for each newly opened file. The handler is removed from the previous
+            // view model above, so each view model holds it once.
             vm.Gamma = 10;
             vm.PropertyChanged += this.Vm_PropertyChanged;
         }
@@ -199,7 +206,7 @@ namespace GartaVia.Views.UserControls
         {
             if (args.SettingName != "DecoderSetting") return;
 
-            this.Player.changeDecoderSetting((DecoderSettingType)args.NewValue);
+            this.Player?.changeDecoderSetting((DecoderSettingType)args.NewValue);
         }
 
         private void Thumb_DragStarted(object sender, RoutedEventArgs e)
