@@ -67,12 +67,12 @@ namespace GartaVia.Utils
         }
 
         /// <summary>
-        /// Valid only between a started ProcessFiles and its result, since the encoder is cleared
-        /// once the result arrives.
+        /// Does nothing once the result has arrived, since the encoder is cleared then (the upload
+        /// dialog's cancel comes here during the upload too).
         /// </summary>
         public void Cancel()
         {
-            _eqrectEncoder.Cancel();
+            _eqrectEncoder?.Cancel();
         }
 
         public void DActionEncoderCallbackProgress(DActionEncoder encoder, float progress)
