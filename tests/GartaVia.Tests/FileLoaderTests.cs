@@ -158,6 +158,7 @@ namespace GartaVia.Tests
             Assert.Equal(new[] { 2, 2 }, files.Select(f => f.RecType));
             Assert.NotNull(files[0].Thumb);
             Assert.Contains(errors, e => e.Contains("00000009.MOV"));
+            Directory.Delete(folder, true);
         }
 
         [Fact]
