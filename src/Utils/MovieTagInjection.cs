@@ -236,13 +236,14 @@ namespace GartaVia.Utils
 
                 // Any other trak (timecode, metadata, a second sound trak) stays in the base moov
                 // or in the tail after the later trak, and its chunk offsets move as well.
-                for (long trakPos = GetBoxPosition("trak", moovPos + 8); trakPos > 0 && trakPos < moovPos + moovBox.size; trakPos = GetBoxPosition("trak", trakPos + GetBoxData(trakPos).size))
+                MpegUtils.MpegBox trak;
+                for (long trakPos = GetBoxPosition("trak", moovPos + 8); trakPos > 0 && trakPos < moovPos + moovBox.size; trakPos = GetBoxPosition("trak", trakPos + trak.size))
                 {
+                    trak = GetBoxData(trakPos);
                     if (trakPos == movieTrakPosition || trakPos == soundTrakPosition)
                     {
                         continue;
                     }
-                    MpegUtils.MpegBox trak = GetBoxData(trakPos);
                     long trakStcoPos = GetStcoPos(trakPos);
                     MpegUtils.MpegBox trakStco = trakStcoPos < 0 ? new MpegUtils.MpegBox() : GetBoxData(trakStcoPos);
                     byte[] newTrakStco = IsInsideBox(trakPos, trak, trakStcoPos, trakStco) ? UpdateStco(trakStco.data, sphericalTag.Length) : null;

@@ -250,13 +250,14 @@ namespace GartaVia.Models.MediaInfo
 
                 // Any other trak (timecode, metadata, a second sound trak) stays in the moov copy
                 // or in its tail, and its chunk offsets move as well.
-                for (long posTrakOther = getBoxPosition("trak", posMoov + 8); posTrakOther > 0 && posTrakOther < posMoov + moovBox.size; posTrakOther = getBoxPosition("trak", posTrakOther + getBoxData(posTrakOther).size))
+                MpegBox trakBoxOther;
+                for (long posTrakOther = getBoxPosition("trak", posMoov + 8); posTrakOther > 0 && posTrakOther < posMoov + moovBox.size; posTrakOther = getBoxPosition("trak", posTrakOther + trakBoxOther.size))
                 {
+                    trakBoxOther = getBoxData(posTrakOther);
                     if (posTrakOther == posTrak || posTrakOther == posTrakSound)
                     {
                         continue;
                     }
-                    MpegBox trakBoxOther = getBoxData(posTrakOther);
                     long posStcoOther = getStcoPos(posTrakOther);
                     MpegBox stcoDataOther = getBoxData(posStcoOther);
                     if (trakBoxOther.data == null || stcoDataOther.data == null || posStcoOther + stcoDataOther.size > posTrakOther + trakBoxOther.size)
