@@ -495,13 +495,13 @@ namespace GartaVia.Player
             // The speed-label rule uses the type of the first playlist entry, so _dataSource must
             // be set.
             var currentFileData = _dataSource.GetFileDataAtIndex(0);
-            PlayerNative.DActionPlayerUpdateRenderSettings(_playerPtr, drawTitle, drawSpeed && currentFileData.FileType == 0, drawTime, title);
+            PlayerNative.DActionPlayerUpdateRenderSettings(_playerPtr, drawTitle, drawSpeed && currentFileData.FileType == (int)Common.FileType.MOVIE, drawTime, title);
         }
 
         public override void restoreRenderSettings()
         {
             var currentFileData = _dataSource.GetFileDataAtIndex(0);
-            PlayerNative.DActionPlayerUpdateRenderSettings(_playerPtr, _titleLabelEnabled, _speedLabelEnabled && currentFileData.FileType == 0, _timeLabelEnabled, null);
+            PlayerNative.DActionPlayerUpdateRenderSettings(_playerPtr, _titleLabelEnabled, _speedLabelEnabled && currentFileData.FileType == (int)Common.FileType.MOVIE, _timeLabelEnabled, null);
         }
 
         public override void UpdateDisplayDateFormatSettings(DisplayDateFormatType type)
@@ -567,7 +567,7 @@ namespace GartaVia.Player
             return PlayerNative.DActionPlayerTakeScreenshot(_playerPtr, hnsSegmentOffset, unFileIndex,
                 drawTitle,
                 drawTime,
-                drawSpeed && currentFileData.FileType == 0,
+                drawSpeed && currentFileData.FileType == (int)Common.FileType.MOVIE,
                 title, recDate, overlaySpeed);
         }
 
@@ -591,23 +591,23 @@ namespace GartaVia.Player
             var encoderResolutionWidth = (uint)(useLargeResolution ? 3840 : 1920);
             var encoderResolutionHeight = (uint)(useLargeResolution ? 1920 : 960);
             // Milliseconds to 100-nanosecond units: 1,500 ms becomes 15,000,000.
-            var hnsStartPosition = (long)_msCurrentPosition * 10000; // ms -> 100 nano seconds
+            var hnsStartPosition = _msCurrentPosition * 10000; // ms -> 100 nano seconds
             var result = PlayerNative.DActionPlayerScreenRecordingStartCapture(_playerPtr, hnsStartPosition,
-                _timeLabelEnabled, _speedLabelEnabled && fileData.FileType == 0, _titleLabelEnabled, encoderResolutionWidth, encoderResolutionHeight);
-            if (result == 0)
+                _timeLabelEnabled, _speedLabelEnabled && fileData.FileType == (int)Common.FileType.MOVIE, _titleLabelEnabled, encoderResolutionWidth, encoderResolutionHeight);
+            if (result == PlayerNative.S_OK)
             {
                 screenRecordingStatus = ScreenRecordingStatus.InProgressRecording;
             }
 
             // The native call returns 0 on success; the status changes only then.
-            return result == 0;  // Fail, if result != 0
+            return result == PlayerNative.S_OK;  // Fail, if result != S_OK
         }
 
         public override void stopRecording()
         {
             // A non-zero result from starting encoding marks the recording Failed; success is
             // reported later through RecordingStatusCallback.
-            if (PlayerNative.DActionPlayerScreenRecordingStartEncoding(_playerPtr) != 0)
+            if (PlayerNative.DActionPlayerScreenRecordingStartEncoding(_playerPtr) != PlayerNative.S_OK)
             {
                 screenRecordingStatus = ScreenRecordingStatus.Failed;
             }
@@ -693,10 +693,9 @@ namespace GartaVia.Player
             _encoderCapability.canEncodeFHD = (encodingCapability & 0x01) != 0;
             _encoderCapability.canEncode4K = (encodingCapability & 0x02) != 0;
 
-            bool ret = true;
             // Set only after every step has succeeded, so a failed attempt can be retried.
             _initialized = true;
-            return ret;
+            return true;
         }
 
         /// <summary>
@@ -840,13 +839,13 @@ namespace GartaVia.Player
         private bool OnMouseWheel(IntPtr wParam)
         {
             // The high word of wParam is the signed wheel delta; only its sign is used.
-            int param = (int)wParam.ToInt32() >> 16;
+            int param = wParam.ToInt32() >> 16;
 
             // Over the video the wheel zooms; elsewhere it is published as wheelEvent +1 or -1
             // when _raiseWheelEvent is set, otherwise it is left unhandled.
             if (CursorPositionInside())
             {
-                PlayerNative.DActionPlayerZoom(_playerPtr, (int)_tableType, param > 0 ? true : false);
+                PlayerNative.DActionPlayerZoom(_playerPtr, (int)_tableType, param > 0);
                 UpdateZoomStatus();
                 return true;
             }
@@ -932,7 +931,7 @@ namespace GartaVia.Player
             if (_currentFilePath == null || _currentFilePath.CompareTo(filePath) != 0)
             {
                 string fileExtension = System.IO.Path.GetExtension(filePath);
-                FileType newType = (FileType)((fileExtension.ToLower().CompareTo(".mov") == 0) ? FileType.Movie : FileType.Photo);
+                FileType newType = (fileExtension.ToLower().CompareTo(".mov") == 0) ? FileType.Movie : FileType.Photo;
 
                 _currentFilePath = filePath;
                 _currentFileType = newType;
@@ -995,9 +994,8 @@ namespace GartaVia.Player
         {
             _targetElement.Dispatcher.BeginInvoke((Action)(() =>
             {
-                Int64 hnsCurrentTime = hnsTime;
                 // Native progress is in 100 ns units: 50,000,000 hns becomes 5,000 ms.
-                currentPosition = hnsCurrentTime / 10000; // hns -> ms
+                currentPosition = hnsTime / 10000; // hns -> ms
             }));
         }
 
