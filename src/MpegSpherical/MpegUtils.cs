@@ -26,28 +26,28 @@ namespace MpegSpherical {
                 return new MpegBox();
             }
 
-            long pos1 = getBoxPosition("moov", 0);
-            if (pos1 < 0)
+            long moovPos = getBoxPosition("moov", 0);
+            if (moovPos < 0)
             {
                 fileStream.Close();
                 return new MpegBox();
             }
 
-            long pos1a = getBoxPosition("udta", pos1 + 8);
-            if (pos1a < 0)
+            long udtaPos = getBoxPosition("udta", moovPos + 8);
+            if (udtaPos < 0)
             {
                 fileStream.Close();
                 return new MpegBox();
             }
 
-            long pos2 = getBoxPosition("TAGS", pos1a + 8);
-            if (pos2 < 0)
+            long tagsPos = getBoxPosition("TAGS", udtaPos + 8);
+            if (tagsPos < 0)
             {
                 fileStream.Close();
                 return new MpegBox();
             }
 
-            MpegBox mpBox = getBoxData(pos2);
+            MpegBox mpBox = getBoxData(tagsPos);
 
             fileStream.Close();
 
@@ -82,12 +82,10 @@ namespace MpegSpherical {
             try
             {               
                 //時刻情報
-                int time = BitConverter.ToInt32(getBytes(tags, 8, 4).Reverse().ToArray(), 0);
-                pv.startTime = time;
+                pv.startTime = BitConverter.ToInt32(getBytes(tags, 8, 4).Reverse().ToArray(), 0);
 
                 //記録種類
-                int recKind = BitConverter.ToInt32(getBytes(tags, 12, 4).Reverse().ToArray(), 0);
-                pv.recKind = recKind;
+                pv.recKind = BitConverter.ToInt32(getBytes(tags, 12, 4).Reverse().ToArray(), 0);
 
                 //ソフトバージョン
                 byte[] fwVersionBytes = getBytes(tags, 16, 12);
@@ -95,12 +93,10 @@ namespace MpegSpherical {
                 pv.fwVersion  = fwVersion.TrimEnd('\0');
 
                 //画像Width
-                short hResolution = BitConverter.ToInt16(getBytes(tags, 148, 2).Reverse().ToArray(), 0);
-                pv.hResolution = hResolution;
+                pv.hResolution = BitConverter.ToInt16(getBytes(tags, 148, 2).Reverse().ToArray(), 0);
 
                 //画像Height
-                short vResolution = BitConverter.ToInt16(getBytes(tags, 150, 2).Reverse().ToArray(), 0);
-                pv.vResolution = vResolution;
+                pv.vResolution = BitConverter.ToInt16(getBytes(tags, 150, 2).Reverse().ToArray(), 0);
 
                 //サムネイル情報サイズ
                 int thumbnailSize = BitConverter.ToInt32(getBytes(tags, 152, 4).Reverse().ToArray(), 0);
@@ -132,21 +128,21 @@ namespace MpegSpherical {
                 return 0;
             }
 
-            long pos1 = getBoxPosition("moov", 0);
-            if (pos1 < 0)
+            long moovPos = getBoxPosition("moov", 0);
+            if (moovPos < 0)
             {
                 fileStream.Close();
                 return 0;
             }
 
-            long pos2 = getBoxPosition("mvhd", pos1 + 8);
-            if (pos2 < 0)
+            long mvhdPos = getBoxPosition("mvhd", moovPos + 8);
+            if (mvhdPos < 0)
             {
                 fileStream.Close();
                 return 0;
             }
 
-            int timescale = BitConverter.ToInt32(read(pos2 + 20, 4).Reverse().ToArray(), 0);
+            int timescale = BitConverter.ToInt32(read(mvhdPos + 20, 4).Reverse().ToArray(), 0);
 
             if(timescale == 0)
             {
@@ -154,10 +150,10 @@ namespace MpegSpherical {
                 return 0;
             }
 
-            int duration = BitConverter.ToInt32(read(pos2 + 24, 4).Reverse().ToArray(), 0);
+            int duration = BitConverter.ToInt32(read(mvhdPos + 24, 4).Reverse().ToArray(), 0);
             fileStream.Close();
 
-            return (long)(((double)duration / (double)timescale) * 1000);
+            return (long)(((double)duration / timescale) * 1000);
         }
 
         /// <summary>
@@ -178,19 +174,19 @@ namespace MpegSpherical {
                 return 0;
             }
 
-            long pos = getBoxPosition("moov", 0);
-            if (pos < 0)
+            long moovPos = getBoxPosition("moov", 0);
+            if (moovPos < 0)
             {
                 fileStream.Close();
                 return 0;
             }
-            if (getBoxPosition("mvhd", pos + 8) < 0)
+            if (getBoxPosition("mvhd", moovPos + 8) < 0)
             {
                 fileStream.Close();
                 return 0;
             }
 
-            long videoTrakPos = getMovieTrakPos(pos + 8);
+            long videoTrakPos = getMovieTrakPos(moovPos + 8);
 
             if (videoTrakPos < 0)
             {
@@ -264,17 +260,15 @@ namespace MpegSpherical {
             return dst;
         }
 
-        private Bitmap ConvertBytesToImage(byte[] Image_Bytes)
+        private Bitmap ConvertBytesToImage(byte[] imageBytes)
         {
-            if (Image_Bytes == null || Image_Bytes.Length == 0)
+            if (imageBytes == null || imageBytes.Length == 0)
                 return null;
             
-            using (MemoryStream ms = new MemoryStream(Image_Bytes))
+            using (MemoryStream ms = new MemoryStream(imageBytes))
             using (Bitmap decoded = new Bitmap(ms))
             {
-                Bitmap returnImage = new Bitmap(decoded);
-                ms.Close(); 
-                return returnImage;
+                return new Bitmap(decoded);
             }  
         }
 
@@ -360,14 +354,14 @@ namespace MpegSpherical {
             {
                 fileStream.Seek(offset, SeekOrigin.Begin);
 
-                byte[] readedBytes = new byte[length];
+                byte[] bytes = new byte[length];
                 int bytesRead = 0;
                 int size = length;
                 int used = 0;
 
                 while (size > 0)
                 {
-                    bytesRead = fileStream.Read(readedBytes, used, Math.Min(1024, size));
+                    bytesRead = fileStream.Read(bytes, used, Math.Min(1024, size));
                     if (bytesRead == 0)
                     {
                         break;
@@ -376,7 +370,7 @@ namespace MpegSpherical {
                     size -= bytesRead;
                 }
 
-                return readedBytes;
+                return bytes;
 
             } catch
             {                  
