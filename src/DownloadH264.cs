@@ -127,10 +127,10 @@ namespace GartaVia {
         private bool decompress()
         {
             FileInfo compressedFileInfo = new FileInfo(savePath);
-            string savePath2 = saveDir + "\\" + System.IO.Path.GetFileNameWithoutExtension(savePath);
+            string decompressedPath = saveDir + "\\" + System.IO.Path.GetFileNameWithoutExtension(savePath);
             using (System.IO.FileStream srcStream = compressedFileInfo.OpenRead())
             {
-                using (System.IO.FileStream dstStream = System.IO.File.Create(savePath2))
+                using (System.IO.FileStream dstStream = System.IO.File.Create(decompressedPath))
                 {
                     try
                     {
@@ -140,7 +140,7 @@ namespace GartaVia {
                     {
                         //壊れた出力はDL済みと見なされないよう消す
                         dstStream.Close();
-                        System.IO.File.Delete(savePath2);
+                        System.IO.File.Delete(decompressedPath);
                         return false;
                     }
                 }

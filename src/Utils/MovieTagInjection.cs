@@ -142,34 +142,34 @@ namespace GartaVia.Utils
             }
 
 
-            // minTrakData holds the box of the later trak, so remainingPosition is that trak's
+            // maxTrakData holds the box of the later trak, so remainingPosition is that trak's
             // end. With no sound trak, both positions are the video trak.
             long minTrakPosition = 0;
             long maxTrakPosition = 0;
-            MpegUtils.MpegBox minTrakData;
+            MpegUtils.MpegBox maxTrakData;
             if (soundTrakPosition > 0)
             {
                 if (movieTrakPosition > soundTrakPosition)
                 {
                     minTrakPosition = soundTrakPosition;
                     maxTrakPosition = movieTrakPosition;
-                    minTrakData = movieTrakData;
+                    maxTrakData = movieTrakData;
                 }
                 else
                 {
                     minTrakPosition = movieTrakPosition;
                     maxTrakPosition = soundTrakPosition;
-                    minTrakData = soundTrakData;
+                    maxTrakData = soundTrakData;
                 }
             }
             else
             {
                 minTrakPosition = movieTrakPosition;
                 maxTrakPosition = movieTrakPosition;
-                minTrakData = movieTrakData;
+                maxTrakData = movieTrakData;
             }
 
-            long remainingPosition = maxTrakPosition + minTrakData.size;
+            long remainingPosition = maxTrakPosition + maxTrakData.size;
 
             // Bytes in moov after the later trak. This assumes the traks are adjacent. Example:
             // moov at 1000, size 5000; traks at 1100 (size 2000) and 3100 (size 1500) give
@@ -190,7 +190,6 @@ namespace GartaVia.Utils
             // The tag goes at the end of the video trak, and AddBoxData rewrites the trak's 32-bit
             // size to include it.
             byte[] movTrakData = AddBoxData(movieTrakData.data, sphericalTag);
-            byte[] soundTrakData2 = soundTrakData.data;
             // stco entries are absolute file offsets. They move only when moov precedes mdat,
             // because moov grows by the tag length and everything after it shifts.
             if (moovPos < mdatPos)
@@ -229,9 +228,7 @@ namespace GartaVia.Utils
                         fileStream.Close();
                         return false;
                     }
-                    // soundTrakData2 is the same array as soundTrakData.data, so the patch goes
-                    // into that buffer.
-                    newSoundStco.CopyTo(soundTrakData2, soundStcoPos - soundTrakPosition);
+                    newSoundStco.CopyTo(soundTrakData.data, soundStcoPos - soundTrakPosition);
                 }
 
                 // Any other trak (timecode, metadata, a second sound trak) stays in the base moov
@@ -278,7 +275,7 @@ namespace GartaVia.Utils
             byte[] moovTag = new byte[moovLength];
 
             // Box sizes are big-endian; BitConverter gives little-endian on this platform.
-            byte[] moovLengthData = (byte[])BitConverter.GetBytes(moovLength).Reverse().ToArray();
+            byte[] moovLengthData = BitConverter.GetBytes(moovLength).Reverse().ToArray();
 
             // Order matters. Each later copy overwrites bytes of the base moov that have moved.
             // The size header is written last so it replaces the old size copied here.
@@ -286,7 +283,7 @@ namespace GartaVia.Utils
             movTrakData.CopyTo(moovTag, movieTrakPosition - moovPos);    // header + payload
             if (soundTrakPosition > 0)
             {
-                soundTrakData2.CopyTo(moovTag, soundTrakPosition - moovPos);    // header + payload
+                soundTrakData.data.CopyTo(moovTag, soundTrakPosition - moovPos);    // header + payload
             }
             // With the example above and a 300-byte tag, the tail lands at 4600+300-1000 = 3900
             // inside moovTag.
@@ -336,7 +333,7 @@ namespace GartaVia.Utils
             // 8 header bytes + 16 identifier bytes + XML characters. The count equals bytes only
             // because the XML is ASCII.
             int length = sphericalXML.Length + SPHERICAL_UUID_ID.Length + 4 + 4;
-            byte[] sizeData = ((byte[])BitConverter.GetBytes(length)).Reverse().ToArray();
+            byte[] sizeData = BitConverter.GetBytes(length).Reverse().ToArray();
             byte[] fourCCData = Encoding.ASCII.GetBytes("uuid");
             byte[] uuidData = SPHERICAL_UUID_ID;
             byte[] sphericalData = Encoding.ASCII.GetBytes(sphericalXML);
@@ -440,7 +437,7 @@ namespace GartaVia.Utils
             byte[] newData = new byte[source.Length + boxData.Length];
             source.CopyTo(newData, 0);
             boxData.CopyTo(newData, source.Length);
-            ((byte[])BitConverter.GetBytes(newData.Length)).Reverse().ToArray().CopyTo(newData, 0);
+            BitConverter.GetBytes(newData.Length).Reverse().ToArray().CopyTo(newData, 0);
             return newData;
         }
 
@@ -602,7 +599,7 @@ namespace GartaVia.Utils
                 position += offset;
 
 
-                byte[] updatedPosition = ((byte[])BitConverter.GetBytes(position)).Reverse().ToArray();
+                byte[] updatedPosition = BitConverter.GetBytes(position).Reverse().ToArray();
                 Buffer.BlockCopy(updatedPosition, 0, newStco, counter, 4);
 
                 counter = counter + 4;
@@ -684,8 +681,6 @@ namespace GartaVia.Utils
                     destStream.Write(buffer, 0, nextWriteSize);
                     remainSize -= nextWriteSize;
                 }
-                sourceStream.Close();
-                destStream.Close();
             }
         }
         /// <summary>
@@ -696,7 +691,6 @@ namespace GartaVia.Utils
             using (FileStream destStream = new FileStream(destPath, FileMode.Append, FileAccess.Write))
             {
                 destStream.Write(data, 0, data.Length);
-                destStream.Close();
             }
         }
     }
