@@ -114,49 +114,49 @@ namespace GartaVia
 
         private bool IsDactionConnectedToDrive(string letter)
         {
-            ManagementObjectSearcher query1 = new ManagementObjectSearcher("root\\CIMV2", "SELECT * FROM Win32_DiskDrive Where InterfaceType='USB'");        
+            ManagementObjectSearcher searcher = new ManagementObjectSearcher("root\\CIMV2", "SELECT * FROM Win32_DiskDrive Where InterfaceType='USB'");        
 
-            foreach (ManagementObject item in query1.Get())
+            foreach (ManagementObject drive in searcher.Get())
             {
-                string deviceId = item.GetPropertyValue("DeviceID").ToString();
+                string deviceId = drive.GetPropertyValue("DeviceID").ToString();
 
-                query1.Query.QueryString = "ASSOCIATORS OF {Win32_DiskDrive.DeviceID='" + deviceId + "'} WHERE AssocClass = Win32_DiskDriveToDiskPartition";
-               ManagementObjectCollection mbo = query1.Get();
+                searcher.Query.QueryString = "ASSOCIATORS OF {Win32_DiskDrive.DeviceID='" + deviceId + "'} WHERE AssocClass = Win32_DiskDriveToDiskPartition";
+               ManagementObjectCollection partitions = searcher.Get();
 
-               if (mbo.Count == 0)
+               if (partitions.Count == 0)
                {
                    continue;
                }
-                foreach (ManagementObject item2 in mbo)
+                foreach (ManagementObject partition in partitions)
                 {
-                    string deviceId2 = ((ManagementObject)item2).GetPropertyValue("DeviceID").ToString();
+                    string partitionId = partition.GetPropertyValue("DeviceID").ToString();
 
-                    query1.Query.QueryString = "ASSOCIATORS OF {Win32_DiskPartition.DeviceID='" + deviceId2 + "'} WHERE AssocClass = Win32_LogicalDiskToPartition";
-                    ManagementObjectCollection mbo2 = query1.Get();
+                    searcher.Query.QueryString = "ASSOCIATORS OF {Win32_DiskPartition.DeviceID='" + partitionId + "'} WHERE AssocClass = Win32_LogicalDiskToPartition";
+                    ManagementObjectCollection logicalDisks = searcher.Get();
 
-                    if (mbo2.Count == 0)
+                    if (logicalDisks.Count == 0)
                     {
                         continue;
                     }
 
-                    foreach (ManagementObject item3 in mbo2)
+                    foreach (ManagementObject logicalDisk in logicalDisks)
                     {
-                        string deviceId3 = ((ManagementObject)item3).GetPropertyValue("DeviceID").ToString();
-                        string deviceId4 = item.GetPropertyValue("PNPDeviceID").ToString();
+                        string logicalDiskId = logicalDisk.GetPropertyValue("DeviceID").ToString();
+                        string pnpDeviceId = drive.GetPropertyValue("PNPDeviceID").ToString();
 
-                        if (deviceId3 == letter)
+                        if (logicalDiskId == letter)
                         {
-                            int index = deviceId4.IndexOf(PHYSICAL_VENDER_ID_PREFIX);
+                            int index = pnpDeviceId.IndexOf(PHYSICAL_VENDER_ID_PREFIX);
 
                             if (index != -1)
                             {
-                                string vid = deviceId4.Substring(index + PHYSICAL_VENDER_ID_PREFIX.Length, PHYSICAL_VENDER_ID.Length);
+                                string vid = pnpDeviceId.Substring(index + PHYSICAL_VENDER_ID_PREFIX.Length, PHYSICAL_VENDER_ID.Length);
 
-                                index = deviceId4.IndexOf(PHYSICAL_PRODUCT_ID_PREFIX);
+                                index = pnpDeviceId.IndexOf(PHYSICAL_PRODUCT_ID_PREFIX);
 
                                 if (index != -1)
                                 {
-                                    string pid = deviceId4.Substring(index + PHYSICAL_PRODUCT_ID_PREFIX.Length, PHYSICAL_PRODUCT_ID.Length);
+                                    string pid = pnpDeviceId.Substring(index + PHYSICAL_PRODUCT_ID_PREFIX.Length, PHYSICAL_PRODUCT_ID.Length);
 
                                     if (vid == PHYSICAL_VENDER_ID && pid == PHYSICAL_PRODUCT_ID)
                                     {

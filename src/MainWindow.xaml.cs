@@ -306,8 +306,8 @@ namespace GartaVia
             }
             else
             {
-                dynamic Data = (dynamic)parentData;
-                dynamic itemsList = (dynamic)Data.Items;
+                dynamic Data = parentData;
+                dynamic itemsList = Data.Items;
                 foreach (var item in itemsList)
                 {
                     if (item is FileData)

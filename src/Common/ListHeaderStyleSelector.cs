@@ -18,7 +18,7 @@ namespace GartaVia.Common
             var view = item as CollectionViewGroup;
             // The style is chosen from the group's first item only; this assumes every item is a
             // FileData, and a non-FileData item throws a NullReferenceException.
-            if (view != null && view.Items.Count > 0 && (view.Items[0] as FileData).FileType == 1)
+            if (view != null && view.Items.Count > 0 && (view.Items[0] as FileData).FileType == (int)FileType.PICTURE)
             {
                 return PictureContainerStyle;
             }

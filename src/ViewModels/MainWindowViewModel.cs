@@ -1609,7 +1609,7 @@ namespace GartaVia.ViewModels
 
             IEnumerable<int> recTypes = (
                 from x in files
-                where x.RecType != -1 && x.FileType == (int)FileType.MOVIE
+                where x.RecType != (int)RecType.NONE && x.FileType == (int)FileType.MOVIE
                 orderby x.RecType ascending
                 select x.RecType
             ).Distinct();

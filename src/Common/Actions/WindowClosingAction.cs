@@ -15,11 +15,7 @@ namespace GartaVia.Common.Actions
             "IsInquiry", typeof(Boolean),  typeof(WindowClosingAction),
             new UIPropertyMetadata() { DefaultValue = true });
 
-        /// <summary>
-        /// The field name has a typo but the property is registered as "IsClosingDisabled", which
-        /// is the name bindings use.
-        /// </summary>
-        public static readonly DependencyProperty IsCosingDisabledProperty = DependencyProperty.Register(
+        public static readonly DependencyProperty IsClosingDisabledProperty = DependencyProperty.Register(
                 "IsClosingDisabled", typeof(Boolean), typeof(WindowClosingAction),
                 new UIPropertyMetadata() { DefaultValue = false });
 
@@ -47,11 +43,11 @@ namespace GartaVia.Common.Actions
         {
             get
             {
-                return (bool)GetValue(IsCosingDisabledProperty);
+                return (bool)GetValue(IsClosingDisabledProperty);
             }
             set
             {
-                SetValue(IsCosingDisabledProperty, value);
+                SetValue(IsClosingDisabledProperty, value);
             }
         }
 

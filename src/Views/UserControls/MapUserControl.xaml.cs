@@ -295,7 +295,7 @@ namespace GartaVia.Views.UserControls
             this.browser.Visibility = Visibility.Visible;
         }
 
-        private void SetPolyLine2(List<Models.DataBase.LocationData> locations)
+        private void SetPolyLineSegments(List<Models.DataBase.LocationData> locations)
         {
             if (locations == null || locations.Count < 1)
             {
@@ -328,7 +328,7 @@ namespace GartaVia.Views.UserControls
                 polylines.Add(collection);
             }
 
-            foreach (LocationCollection polylinecol in polylines)
+            foreach (LocationCollection segment in polylines)
             {
                 MapPolyline polyline = new MapPolyline()
                 {
@@ -336,7 +336,7 @@ namespace GartaVia.Views.UserControls
                     Opacity = 0.7,
                     StrokeThickness = 5,
                     StrokeLineJoin = System.Windows.Media.PenLineJoin.Round,
-                    Locations = polylinecol
+                    Locations = segment
                 };
 
                 this.browser.Children.Add(polyline);
@@ -359,11 +359,11 @@ namespace GartaVia.Views.UserControls
                 return;
             }
 
-            Pushpin peminta = new Pushpin();
-            peminta.Style = this.Resources["PushpinStyle"] as Style;
-            MapLayer.SetPosition(peminta, location);
+            Pushpin pushpin = new Pushpin();
+            pushpin.Style = this.Resources["PushpinStyle"] as Style;
+            MapLayer.SetPosition(pushpin, location);
 
-            this.browser.Children.Add(peminta);
+            this.browser.Children.Add(pushpin);
 
             browser.Visibility = Visibility.Visible;
         }
@@ -378,20 +378,20 @@ namespace GartaVia.Views.UserControls
             // duplicate lines.
             if (!_polylineFilePaths.Contains(fileData.FilePath))
             {
-                this.SetPolyLine2(fileData.Locations);
+                this.SetPolyLineSegments(fileData.Locations);
                 _polylineFilePaths.Add(fileData.FilePath);
             }
         }
 
-        private void AddPolyLines(Models.DataBase.FileData[] datas)
+        private void AddPolyLines(Models.DataBase.FileData[] fileDatas)
         {
             List<Models.DataBase.LocationData> tempLocations = new List<Models.DataBase.LocationData>();
-            foreach (Models.DataBase.FileData fileData in datas)
+            foreach (Models.DataBase.FileData fileData in fileDatas)
             {
-                // FileType 1 files are skipped and not recorded as drawn. All remaining tracks are
+                // Photos are skipped and not recorded as drawn. All remaining tracks are
                 // joined into one list, so the end of one file and the start of the next are
                 // linked unless a bad point lies between them.
-                if (fileData.FileType != 1
+                if (fileData.FileType != (int)FileType.PICTURE
                     && !_polylineFilePaths.Contains(fileData.FilePath))
                 {
                     if (fileData.Locations != null)
@@ -401,7 +401,7 @@ namespace GartaVia.Views.UserControls
                     _polylineFilePaths.Add(fileData.FilePath);
                 }
             }
-            this.SetPolyLine2(tempLocations);
+            this.SetPolyLineSegments(tempLocations);
         }
 
         private void ShowLocationRect(Models.DataBase.FileData[] fileDatas)
