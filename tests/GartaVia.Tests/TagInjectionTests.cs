@@ -12,7 +12,7 @@ namespace GartaVia.Tests
 {
     /// <summary>
     /// The spherical tag that the panorama export (MovieTagInjection) and the YouTube upload
-    /// (SNSUpLoader.ingection) write into the encoded movie.
+    /// (SNSUpLoader.injection) write into the encoded movie.
     /// </summary>
     public class TagInjectionTests
     {
@@ -50,7 +50,7 @@ namespace GartaVia.Tests
         static IEnumerable<Func<string, string, bool>> Injectors()
         {
             yield return (source, output) => new MovieTagInjection { filePath = source }.Injection(MovieTagInjection.StereoMode.Mono, output);
-            yield return (source, output) => new YouTubeUpLoader { filePath = source }.ingection(SNSUpLoader.StereoMode.Mono, output);
+            yield return (source, output) => new YouTubeUpLoader { filePath = source }.injection(SNSUpLoader.StereoMode.Mono, output);
         }
 
         [Theory]

@@ -333,7 +333,7 @@ namespace GartaVia.Common.Actions
             // for upload
             uploader.filePath = inFile;
 
-            if (uploader.ingection(SNSUpLoader.StereoMode.Mono, injectedFile) == false)
+            if (uploader.injection(SNSUpLoader.StereoMode.Mono, injectedFile) == false)
             {
                 return false;
             }

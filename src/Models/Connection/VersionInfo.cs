@@ -32,9 +32,9 @@ namespace GartaVia.Models.Connection
             int original = this.version;
             // For example, 10203 gives major 1, remainder 203, minor 2 and build 3, so "1.2.3".
             int major = (int)Math.Floor(((double)original / 10000));
-            int subor = original - (major * 10000);
-            int minor = (int)Math.Floor(((double)subor / 100));
-            int build = subor - (minor * 100);
+            int remainder = original - (major * 10000);
+            int minor = (int)Math.Floor(((double)remainder / 100));
+            int build = remainder - (minor * 100);
 
             return string.Concat(major, ".", minor, ".", build);
         }

@@ -88,10 +88,10 @@ namespace GartaVia.Models.MediaInfo
                 // 動画ファイル読み込み
                 filesReadResult.AddRange(LoadMovies(moviePaths, logPaths, out errors, cToken));
                 // パノラマ画像ファイルの読み込み
-                List<string> errors2;
-                filesReadResult.AddRange(LoadPictures(jpgPaths, out errors2, cToken));
+                List<string> pictureErrors;
+                filesReadResult.AddRange(LoadPictures(jpgPaths, out pictureErrors, cToken));
                 // Movie errors come first, followed by picture errors.
-                errors.AddRange(errors2);
+                errors.AddRange(pictureErrors);
                 // エラーメッセージ格納
                 errorMessages = errors;
 
@@ -131,9 +131,7 @@ namespace GartaVia.Models.MediaInfo
             {
                 // 処理結果格納モデル
                 FileData fileResult = new FileData();
-                // FileType 0 marks a movie and 1 marks a picture; ListHeaderStyleSelector checks
-                // for 1.
-                fileResult.FileType = 0;
+                fileResult.FileType = (int)FileType.MOVIE;
                 MpegUtils mpeg = new MpegUtils(path);
  
                 // 撮影日、サムネイル画像、撮影タイプ 取得 & セット
@@ -249,9 +247,9 @@ namespace GartaVia.Models.MediaInfo
                     errorMessages.Add(string.Format(Properties.Languages.ErrorMessageExifNotFound, path));
                     continue;
                 }
-                fileResult.FileType = 1;
-                // RecType -1 marks a picture, which has no movie recording type.
-                fileResult.RecType = -1;
+                fileResult.FileType = (int)FileType.PICTURE;
+                // A picture has no movie recording type.
+                fileResult.RecType = (int)RecType.NONE;
 
                 fileResult.FileName = Path.GetFileName(path);
                 fileResult.FilePath = path;
@@ -323,14 +321,14 @@ namespace GartaVia.Models.MediaInfo
 
             // A zero-size source gives maxSide 0, so the rate becomes infinity or NaN, and
             // GetThumbnailImage then receives invalid dimensions.
-            double compRate = (double)toSize / (double)maxSide;
+            double compRate = (double)toSize / maxSide;
             // サイズ上書き
-            Size toSizeObj = new Size
+            Size newSize = new Size
             {
                 Width = (int)(sourceSize.Width * compRate),
                 Height = (int)(sourceSize.Height * compRate)
             };
-            return (Bitmap)source.GetThumbnailImage(toSizeObj.Width, toSizeObj.Height, () => false, IntPtr.Zero);
+            return (Bitmap)source.GetThumbnailImage(newSize.Width, newSize.Height, () => false, IntPtr.Zero);
         }
 
         /// <summary>

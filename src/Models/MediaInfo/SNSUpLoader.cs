@@ -84,7 +84,7 @@ namespace GartaVia.Models.MediaInfo
         /// video trak. Returns false without writing if any box is missing or sizes disagree; fails
         /// if filePath has not been set.
         /// </summary>
-        public bool ingection(StereoMode stereoMode, string newFilePath)
+        public bool injection(StereoMode stereoMode, string newFilePath)
         {
             // 出力先のファイルに書き込み権限があるかどうか
             try
@@ -104,11 +104,11 @@ namespace GartaVia.Models.MediaInfo
             if (fileStream == null) return false;
 
             // ステレオモード指定から挿入バイト列取得
-            byte[] spherical = perseSpherical(stereoMode);
+            byte[] spherical = parseSpherical(stereoMode);
 
             // mdatのあるオフセットを調べる
-            long posHeader = getBoxPosition("mdat", 0);
-            if (posHeader < 0)
+            long posMdat = getBoxPosition("mdat", 0);
+            if (posMdat < 0)
             {
                 fileStream.Close();
                 return false;
@@ -131,7 +131,7 @@ namespace GartaVia.Models.MediaInfo
             }
 
             // Search children of moov, skipping its 8-byte header.
-            long posTrak = getMobieTrakPos(posMoov+8);
+            long posTrak = getMovieTrakPos(posMoov+8);
 
             if (posTrak<0)
             {
@@ -167,39 +167,38 @@ namespace GartaVia.Models.MediaInfo
 
 
             // posTrakからまでのmoovデータは変更不要
-            long firstPath, secondPath;
-            MpegBox firstBox;
+            long firstPos, secondPos;
+            MpegBox secondBox;
             // Order the two traks by file position, because the tail copied after them begins at
             // the end of whichever trak comes last.
             if (posTrakSound > 0)
             {
                 if (posTrak > posTrakSound)
                 {
-                    firstPath = posTrakSound;
-                    secondPath = posTrak;
-                    firstBox = trakBox;
+                    firstPos = posTrakSound;
+                    secondPos = posTrak;
+                    secondBox = trakBox;
                 }
                 else
                 {
-                    firstPath = posTrak;
-                    secondPath = posTrakSound;
-                    firstBox = trakBoxSound;
+                    firstPos = posTrak;
+                    secondPos = posTrakSound;
+                    secondBox = trakBoxSound;
                 }
             }
             else
             {
-                firstPath = posTrak;
-                secondPath = posTrak;
-                firstBox = trakBox;
+                firstPos = posTrak;
+                secondPos = posTrak;
+                secondBox = trakBox;
             }
 
-            // End of the later trak in the source file; firstBox is the box at secondPath, so this
-            // is where the untouched moov tail starts.
-            long endPos = secondPath + firstBox.size;
+            // End of the later trak in the source file, where the untouched moov tail starts.
+            long endPos = secondPos + secondBox.size;
             // Bytes of moov that follow the later trak; moov minus both traks minus the prefix
             // before the first trak. With no sound trak trakBoxSound.size is 0, so this is
             // everything after the video trak.
-            long restSize = moovBox.size - trakBox.size - trakBoxSound.size - (firstPath - posMoov);
+            long restSize = moovBox.size - trakBox.size - trakBoxSound.size - (firstPos - posMoov);
 
             if (restSize < 0 || endPos + restSize > posMoov + moovBox.size)
             {
@@ -221,7 +220,7 @@ namespace GartaVia.Models.MediaInfo
 
 
             // Chunk Offsetを変更する必要がある
-            if (posMoov < posHeader)
+            if (posMoov < posMdat)
             {
                 long posStco = getStcoPos(posTrak);
                 MpegBox stcoData = getBoxData(posStco);
@@ -335,7 +334,7 @@ namespace GartaVia.Models.MediaInfo
             return true;
         }
 
-        private byte[] perseSpherical(StereoMode mode)
+        private byte[] parseSpherical(StereoMode mode)
         {
             // XMLを結合させる
             string xml = SPHERICAL_XML_HEADER+SPHERICAL_XML_CONTENTS;
@@ -373,7 +372,7 @@ namespace GartaVia.Models.MediaInfo
         /// Walks the traks from origin and returns the first whose hdlr handler type is "vide", or
         /// -1.
         /// </summary>
-        private long getMobieTrakPos(long origin)
+        private long getMovieTrakPos(long origin)
         {
             long nextPos = origin;
             // origin以降を探索する
@@ -395,14 +394,14 @@ namespace GartaVia.Models.MediaInfo
                     break;
                 }
                 // p_mdia の中にhdrlnがあるはず
-                long p_hldr = getBoxPosition("hdlr", p_mdia + 8);
-                if (p_hldr<0)
+                long p_hdlr = getBoxPosition("hdlr", p_mdia + 8);
+                if (p_hdlr<0)
                 {
                     break;
                 }
 
                 // もしもvideoであるならば
-                byte[] typeBytes = read(p_hldr + 16, 4);
+                byte[] typeBytes = read(p_hdlr + 16, 4);
                 if (typeBytes != null && Encoding.ASCII.GetString(typeBytes).Equals("vide"))
                 {
                     // ヒットしたポジションを返せばいいと思う
@@ -449,14 +448,14 @@ namespace GartaVia.Models.MediaInfo
                     break;
                 }
                 // p_mdia の中にhdrlnがあるはず
-                long p_hldr = getBoxPosition("hdlr", p_mdia + 8);
-                if (p_hldr < 0)
+                long p_hdlr = getBoxPosition("hdlr", p_mdia + 8);
+                if (p_hdlr < 0)
                 {
                     break;
                 }
 
                 // もしもsoundであるならば
-                byte[] typeBytes = read(p_hldr + 16, 4);
+                byte[] typeBytes = read(p_hdlr + 16, 4);
                 if (typeBytes != null && Encoding.ASCII.GetString(typeBytes).Equals("soun"))
                 {
                     // ヒットしたポジションを返せばいいと思う
@@ -648,8 +647,6 @@ namespace GartaVia.Models.MediaInfo
                     dest.Write(buffer, 0, read);
                     remains -= read;
                 }
-                src.Close();
-                dest.Close();
             }
 
         }
@@ -660,7 +657,6 @@ namespace GartaVia.Models.MediaInfo
             using (FileStream dest = new FileStream(destPath, FileMode.Append, FileAccess.Write))
             {
                 dest.Write(data, 0, data.Length);
-                dest.Close();
             }
         }
 

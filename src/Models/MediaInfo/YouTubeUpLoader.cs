@@ -64,7 +64,7 @@ namespace GartaVia.Models.MediaInfo
                 );
 
                 // YouTube権限取得 + アカウント名取得
-                var aInfo = await new Google.Apis.Oauth2.v2.Oauth2Service(
+                var userInfo = await new Google.Apis.Oauth2.v2.Oauth2Service(
                         new BaseClientService.Initializer()
                         {
                             HttpClientInitializer = credential,
@@ -72,7 +72,7 @@ namespace GartaVia.Models.MediaInfo
                         }).Userinfo.Get().ExecuteAsync();
 
                 // Account name comes from the userinfo profile scope requested above.
-                UserSettings.SetYoutubeAccountName(aInfo.Name);
+                UserSettings.SetYoutubeAccountName(userInfo.Name);
             }
             catch (Exception e)
             {
